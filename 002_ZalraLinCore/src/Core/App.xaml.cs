@@ -1,0 +1,71 @@
+using System.Linq.Expressions;
+using System.Net.Http;
+using Amp.Core;
+using Amp.Forms;
+using Amp.Forms.Authentication;
+using Amp.Forms.Ioc;
+using Amp.Forms.Navigation;
+using Amp.Forms.Pages;
+using Amp.Logging;
+using Amp.Logging.Loggers;
+using Bambora.NA.SDK;
+using ZalraLin.Client.Handlers;
+using ZalraLin.Core.Cells;
+using ZalraLin.Core.Configuration;
+using ZalraLin.Core.Controls;
+using ZalraLin.Core.Models.Cells;
+using ZalraLin.Core.Renderers;
+using ZalraLin.Core.Services;
+using ZalraLin.Core.Services.Impl;
+using ZalraLin.Core.Views;
+using ZalraLin.Localization;
+using ZalraLin.Settings;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using ZalraLin.Core.ViewModels;
+using ZalraLin.Core.Authentication;
+using ZalraLin.Client.Security;
+using ZalraLin.Core.Extensions;
+using FFImageLoading.Svg.Forms;
+using Xamarin.Essentials;
+using Microsoft.AppCenter;
+using Microsoft.AppCenter.Analytics;
+using Microsoft.AppCenter.Crashes;
+
+
+namespace ZalraLin.Core
+{
+    public partial class App : Application
+    {
+        private static ILogger _logger = LoggerFactory.GetLogger<App>();
+
+        public static readonly ControlTemplate ConnectivityPageTemplate = new ControlTemplate(() =>
+        {
+            var presenter = new ContentPresenter();
+            var banner = new ConnectivityBanner();
+            var layout = new FixedAbsoluteLayout();
+
+            AbsoluteLayout.SetLayoutFlags(presenter, AbsoluteLayoutFlags.All);
+            AbsoluteLayout.SetLayoutBounds(presenter, new Rectangle(0, 0, 1, 1));
+            presenter.BackgroundColor = Color.White;
+            layout.Children.Add(presenter);
+
+            banner.SetBinding(ConnectivityBanner.HasLostConnectionProperty, new TemplateBinding("BindingContext.DataContext.HasLostConnection"));
+            layout.Children.Add(banner);
+
+            return layout;
+        });
+
+        public static readonly DataTemplate CouponCellTemplate = new DataTemplate(() => new CouponCell());
+
+        public static readonly DataTemplate CampingCellTemplate = new DataTemplate(() => new CampingCell());
+
+        public static readonly DataTemplate PartnerCellTemplate = new DataTemplate(() => new PartnerCell());
+
+        public static readonly DataTemplate PartnerCouponCellTemplate = new DataTemplate(() => new PartnerCouponCell());
+
+        private void __InitComponentRuntime() {
+            Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(App));
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using ZalraLin.Core.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ZalraLin.Core.Pages {
+    [XamlCompilation (XamlCompilationOptions.Compile)]
+    public partial class ProfilePage : BaseContentPage<ProfileViewModel> {
+        public ProfilePage ()
+        {
+            InitializeComponent ();
+        }
+    }
+}

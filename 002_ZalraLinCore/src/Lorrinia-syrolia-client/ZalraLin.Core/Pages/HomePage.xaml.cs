@@ -1,0 +1,56 @@
+using ZalraLin.Core.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ZalraLin.Core.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class HomePage : BaseContentPage<HomeViewModel>
+    {
+        public HomePage()
+        {
+
+            InitializeComponent();
+            Xamarin.Forms.PlatformConfiguration.AndroidSpecific.Application
+                .UseWindowSoftInputModeAdjust(Application.Current.On<Xamarin.Forms.PlatformConfiguration.Android>(),
+                    Xamarin.Forms.PlatformConfiguration.AndroidSpecific.WindowSoftInputModeAdjust.Resize);
+
+            if (Device.RuntimePlatform == "Android")
+                searchBar.HeightRequest = 40;
+
+            bannerImage.Success += BannerImage_Success;
+
+        }
+
+        private void BannerImage_Success(object sender, FFImageLoading.Forms.CachedImageEvents.SuccessEventArgs e)
+        {
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                var width = bannerImage.Width;
+                var ratio = (double)e.ImageInformation.OriginalHeight / (double)e.ImageInformation.OriginalWidth;
+                bannerImage.HeightRequest = width * ratio;
+            });
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            if (ViewModel.IsSearchMode)
+            {
+                searchBar.Focus();
+            }
+        }
+
+        protected override bool OnBackButtonPressed()
+        {
+            if (ViewModel.IsSearchMode)
+            {
+                ViewModel.IsSearchMode = false;
+                return true;
+            }
+
+            return base.OnBackButtonPressed();
+        }
+    }
+}

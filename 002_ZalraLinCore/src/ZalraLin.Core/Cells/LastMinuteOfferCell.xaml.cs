@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ZalraLin.Core.Cells
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class LastMinuteOfferCell : ViewCell
+    {
+        public LastMinuteOfferCell()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ZalraLin.Core.Controls
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Rates : StackLayout
+    {
+        public Rates() => InitializeComponent();
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace ZalraLin.Core.Effects
+{
+    public class NoShiftEffect : RoutingEffect
+    {
+        public NoShiftEffect() : base("ZalraLin.NoShiftEffect")
+        {
+        }
+    }
+}

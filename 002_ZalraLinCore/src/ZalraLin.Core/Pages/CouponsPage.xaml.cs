@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+using ZalraLin.Core.ViewModels;
+
+namespace ZalraLin.Core.Pages
+{
+    public partial class CouponsPage : BaseContentPage<CouponsViewModel>
+    {
+        public CouponsPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using ZalraLin.Client.Mobile;
+using ZalraLin.Core.ViewModels;
+using ZalraLin.Localization;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ZalraLin.Core.Pages
+{
+    [XamlFilePath("Pages/EditProfilePage.xaml")]
+    public partial class EditProfilePage : BaseContentPage<EditProfileViewModel>
+    {
+        public EditProfilePage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Amp.Forms.Pages;
+using ZalraLin.Core.ViewModels;
+
+namespace ZalraLin.Core.Pages
+{
+    public partial class ResetPasswordPage : BaseContentPage<ResetPasswordViewModel>
+    {
+        public ResetPasswordPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

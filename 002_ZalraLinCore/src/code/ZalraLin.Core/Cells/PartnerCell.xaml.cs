@@ -1,0 +1,16 @@
+using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
+using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Xamarin.Forms.Xaml;
+
+namespace ZalraLin.Core.Cells
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PartnerCell : Xamarin.Forms.ViewCell
+    {
+        public PartnerCell()
+        {
+            InitializeComponent();
+        }
+    }
+}

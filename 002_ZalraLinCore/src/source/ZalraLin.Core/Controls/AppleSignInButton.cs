@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace ZalraLin.Core.Controls
+{
+    public class AppleSignInButton : Button
+    {
+        public AppleSignInButton()
+        {
+        }
+    }
+}

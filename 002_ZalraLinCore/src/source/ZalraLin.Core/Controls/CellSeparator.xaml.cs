@@ -1,0 +1,13 @@
+using Xamarin.Forms.Xaml;
+using Xamarin.Forms;
+
+namespace ZalraLin.Core.Controls
+{
+    public partial class CellSeparator : BoxView
+    {
+        public CellSeparator()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+
+using Android.App;
+using Android.Runtime;
+
+namespace ZalraLin.Droid
+{
+	[Application(Debuggable = false)]
+	public class MainApplication : Application
+	{
+		public MainApplication(IntPtr handle, JniHandleOwnership transer) : base(handle, transer)
+		{
+		}
+
+		public override void OnCreate()
+		{
+			base.OnCreate();
+			Plugin.CurrentActivity.CrossCurrentActivity.Current.Init(this);
+		}
+	}
+}

@@ -1,0 +1,60 @@
+using Android.Content;
+
+using ZalraLin.Core;
+using ZalraLin.Droid;
+
+using Xamarin.Facebook;
+using Xamarin.Facebook.Login;
+using Xamarin.Facebook.Login.Widget;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+namespace ZalraLin.Droid.Renderers
+{
+    public class FacebookLoginButtonRenderer : ButtonRenderer
+    {
+        public FacebookLoginButtonRenderer(Context context) : base(context)
+        {
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Button> e)
+        {
+            base.OnElementChanged(e);
+
+            LoginManager.Instance?.LogOut();
+
+            LoginButton loginButton = new LoginButton(Context);
+            loginButton.SetReadPermissions("public_profile", "email");
+
+            FacebookCallback<LoginResult> facebookCallback = new FacebookCallback<LoginResult>()
+            {
+                HandleSuccess = (shareResult) =>
+                {
+                    var token = shareResult.AccessToken.Token;
+                    App.PostSuccessFacebookAction?.Invoke(token, false);
+                },
+                HandleCancel = () =>
+                {
+                },
+                HandleError = (shareError) =>
+                {
+                    App.PostSuccessFacebookAction?.Invoke(shareError.Message, true);
+                }
+            };
+
+            loginButton.RegisterCallback(MainActivity.CallbackManager, facebookCallback);
+
+            Control.Click += (sender, ev) =>
+            {
+                // Custom Button Click Action
+                if (AccessToken.CurrentAccessToken != null)
+                {
+                    App.PostSuccessFacebookAction.Invoke(AccessToken.CurrentAccessToken.Token, false);
+                    return;
+                }
+
+                loginButton.PerformClick();
+            };
+        }
+    }
+}

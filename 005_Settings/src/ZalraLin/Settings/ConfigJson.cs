@@ -1,0 +1,7 @@
+namespace ZalraLin.Settings
+{
+    public class ConfigJson
+    {
+        public string BaseAddress { get; set; }
+    }
+}
