@@ -37,8 +37,8 @@ namespace ZalraLin.Core
             // [AMP METHOD] sets static action that was delayed because it needs the navigationPage class
             AmpNavigationPage.NavigationPageInit = navigation =>
             {
-                var contentPage = (BaseContentPage<BaseViewModel>)navigation.Item2;
-                contentPage.CustomNavigationBar.SetCustomNavigationBar(navigation.Item1, false);
+                if (navigation.Item2 is IAmpContentPage contentPage)
+                    contentPage.CustomNavigationBar.SetCustomNavigationBar(navigation.Item1, false);
             };
 
             InitializeComponent();

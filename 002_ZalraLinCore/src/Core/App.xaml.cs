@@ -11,19 +11,14 @@ using Amp.Logging.Loggers;
 using Bambora.NA.SDK;
 using ZalraLin.Client.Handlers;
 using ZalraLin.Core.Cells;
-using ZalraLin.Core.Configuration;
 using ZalraLin.Core.Controls;
-using ZalraLin.Core.Models.Cells;
-using ZalraLin.Core.Renderers;
 using ZalraLin.Core.Services;
 using ZalraLin.Core.Services.Impl;
-using ZalraLin.Core.Views;
 using ZalraLin.Localization;
 using ZalraLin.Settings;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ZalraLin.Core.ViewModels;
-using ZalraLin.Core.Authentication;
 using ZalraLin.Client.Security;
 using ZalraLin.Core.Extensions;
 using FFImageLoading.Svg.Forms;
@@ -63,9 +58,5 @@ namespace ZalraLin.Core
         public static readonly DataTemplate PartnerCellTemplate = new DataTemplate(() => new PartnerCell());
 
         public static readonly DataTemplate PartnerCouponCellTemplate = new DataTemplate(() => new PartnerCouponCell());
-
-        private void __InitComponentRuntime() {
-            Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(App));
-        }
     }
 }

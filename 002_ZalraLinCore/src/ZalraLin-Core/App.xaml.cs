@@ -388,11 +388,11 @@ namespace ZalraLin.Core
 			resources.Add("RatingToVisibility", new RatingToVisibilityConverter());
 			resources.Add("SvgImageSourceConverter", new SvgImageSourceConverter());
 
-			resources.Add("DefaultPageTemplate", new ControlTemplate(LoadDefaultPageTemplate));
-			resources.Add("CouponCellTemplate", new DataTemplate(LoadCouponCellTemplate));
-			resources.Add("CampingCellTemplate", new DataTemplate(LoadCampingCellTemplate));
-			resources.Add("PartnerCellTemplate", new DataTemplate(LoadPartnerCellTemplate));
-			resources.Add("PartnerCouponCellTemplate", new DataTemplate(LoadPartnerCouponCellTemplate));
+			resources.Add("DefaultPageTemplate", ConnectivityPageTemplate);
+			resources.Add("CouponCellTemplate", CouponCellTemplate);
+			resources.Add("CampingCellTemplate", CampingCellTemplate);
+			resources.Add("PartnerCellTemplate", PartnerCellTemplate);
+			resources.Add("PartnerCouponCellTemplate", PartnerCouponCellTemplate);
 
 			Resources = resources;
 		}

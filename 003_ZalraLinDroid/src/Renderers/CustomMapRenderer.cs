@@ -14,7 +14,6 @@ using MapRenderer = Xamarin.Forms.Maps.Android.MapRenderer;
 using Application = Android.App.Application;
 using Android.Views;
 using Android.Widget;
-using ZalraLin.Core.Models;
 using ZalraLin.Droid.Renderers;
 
 [assembly: ExportRenderer(typeof(CustomMap), typeof(CustomMapRenderer))]

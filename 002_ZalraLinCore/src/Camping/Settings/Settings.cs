@@ -7,7 +7,6 @@ using System.Security.Cryptography.X509Certificates;
 using Amp.Http;
 using Amp.Http.Clients;
 using ZalraLin.Client;
-using ZalraLin.Client.Controllers;
 using Xamarin.Forms.Xaml;
 
 namespace ZalraLin.Core.Pages

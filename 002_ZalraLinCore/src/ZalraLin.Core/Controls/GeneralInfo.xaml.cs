@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ZalraLin.Core.Controls
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GeneralInfo : StackLayout
     {
         private GeneralInfo parent;
@@ -163,7 +162,7 @@ namespace ZalraLin.Core.Controls
             var couponsTap = new TapGestureRecognizer();
             couponsTap.SetBinding(TapGestureRecognizer.CommandProperty, "OnCouponsClickCommand");
             couponsList.GestureRecognizers.Add(couponsTap);
-            BindableLayout.SetItemTemplate(couponsList, new DataTemplate(LoadCouponTemplate));
+            BindableLayout.SetItemTemplate(couponsList, CreateInfoItemTemplate());
             couponsContent.Children.Add(couponsList);
 
             innerFrame.Content = couponsContent;

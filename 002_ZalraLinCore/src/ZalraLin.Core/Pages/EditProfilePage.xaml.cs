@@ -1,4 +1,3 @@
-using ZalraLin.Client.Mobile;
 using ZalraLin.Core.ViewModels;
 using ZalraLin.Localization;
 using Xamarin.Forms;

@@ -12,7 +12,7 @@ namespace ZalraLin.Core.ViewModels
         {
             MessagingCenter.Subscribe<HomeViewModel, SearchModeChangedMessage>(this, "SearchModeChangedMessage", (sender, message) =>
             {
-                OnSearchModeChanged.Invoke(message);
+                OnSearchModeChanged?.Invoke(message);
             });
         }
 

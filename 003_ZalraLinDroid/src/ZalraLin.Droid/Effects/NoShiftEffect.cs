@@ -2,6 +2,8 @@ using Android.Views;
 using Google.Android.Material.BottomNavigation;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ResolutionGroupName("ZalraLin")]
+[assembly: Xamarin.Forms.ExportEffect(typeof(ZalraLin.Droid.Effects.NoShiftEffect), "NoShiftEffect")]
 namespace ZalraLin.Droid.Effects
 {
 	/// <summary>

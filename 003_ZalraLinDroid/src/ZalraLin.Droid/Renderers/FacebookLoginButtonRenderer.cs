@@ -9,6 +9,7 @@ using Xamarin.Facebook.Login.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(ZalraLin.Core.Controls.FacebookButton), typeof(ZalraLin.Droid.Renderers.FacebookLoginButtonRenderer))]
 namespace ZalraLin.Droid.Renderers
 {
     public class FacebookLoginButtonRenderer : ButtonRenderer

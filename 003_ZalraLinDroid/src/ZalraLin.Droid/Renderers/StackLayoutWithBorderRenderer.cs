@@ -6,6 +6,7 @@ using ZalraLin.Droid.Renderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(StackLayoutWithBorder), typeof(StackLayoutWithBorderRenderer))]
 namespace ZalraLin.Droid.Renderers
 {
     public class StackLayoutWithBorderRenderer : VisualElementRenderer<StackLayout>

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ZalraLin.Core.Controls
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class GeneralInfo : StackLayout
 	{
 		public GeneralInfo()

@@ -4,24 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace ZalraLin.Core.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HomePage : BaseContentPage<HomeViewModel>
     {
-        public HomePage()
-        {
-
-            InitializeComponent();
-            Xamarin.Forms.PlatformConfiguration.AndroidSpecific.Application
-                .UseWindowSoftInputModeAdjust(Application.Current.On<Xamarin.Forms.PlatformConfiguration.Android>(),
-                    Xamarin.Forms.PlatformConfiguration.AndroidSpecific.WindowSoftInputModeAdjust.Resize);
-
-            if (Device.RuntimePlatform == "Android")
-                searchBar.HeightRequest = 40;
-
-            bannerImage.Success += BannerImage_Success;
-
-        }
-
         private void BannerImage_Success(object sender, FFImageLoading.Forms.CachedImageEvents.SuccessEventArgs e)
         {
             Device.BeginInvokeOnMainThread(() =>

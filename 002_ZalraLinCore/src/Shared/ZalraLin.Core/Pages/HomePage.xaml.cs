@@ -19,6 +19,14 @@ namespace ZalraLin.Core.Pages
         public HomePage()
         {
             InitializeComponent();
+            Xamarin.Forms.PlatformConfiguration.AndroidSpecific.Application
+                .UseWindowSoftInputModeAdjust(Application.Current.On<Xamarin.Forms.PlatformConfiguration.Android>(),
+                    Xamarin.Forms.PlatformConfiguration.AndroidSpecific.WindowSoftInputModeAdjust.Resize);
+
+            if (Device.RuntimePlatform == "Android")
+                searchBar.HeightRequest = 40;
+
+            bannerImage.Success += BannerImage_Success;
 
             Title = Translate("home_title");
 
@@ -319,8 +327,8 @@ namespace ZalraLin.Core.Pages
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 BackgroundColor = AppColors.DefaultBackgroundColor,
                 Header = new BoxView { HeightRequest = 15 },
-                GroupHeaderTemplate = new DataTemplate(LoadAutoCompleteGroupHeader),
-                ItemTemplate = new DataTemplate(LoadAutoCompleteItem)
+                GroupHeaderTemplate = CreateGroupHeaderTemplate(),
+                ItemTemplate = CreateItemTemplate()
             };
             autoCompleteListView.SetBinding(VisualElement.IsVisibleProperty, "IsSearchMode");
             autoCompleteListView.SetBinding(ListView.ItemsSourceProperty, "AutoCompleteSearchResults");

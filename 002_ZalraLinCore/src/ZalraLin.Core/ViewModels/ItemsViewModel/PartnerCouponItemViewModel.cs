@@ -1,7 +1,6 @@
 using Amp.Forms.Commands;
 using Amp.Forms.ViewModels;
 using ZalraLin.Client.Models;
-using ZalraLin.Client.Services;
 using ZalraLin.Core.Extensions;
 using ZalraLin.Localization;
 using ZalraLin.Settings;

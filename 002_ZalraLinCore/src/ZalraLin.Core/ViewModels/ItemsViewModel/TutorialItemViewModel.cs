@@ -58,8 +58,9 @@ namespace ZalraLin.Core.ViewModels.ItemsViewModel
 
         #region Commands
 
-        public AsyncCommand OnTextChangedCommand => _onTextChangedCommand ?? (_onTextChangedCommand = new AsyncCommand(async () =>
+        public AsyncCommand NavigateToCreateAccountCommand => _onTextChangedCommand ?? (_onTextChangedCommand = new AsyncCommand(async () =>
         {
+            await NavigationHelper.PopModalAsync();
             await NavigationHelper.PushModalAsync<RegisterViewModel>();
         }));
 

@@ -1,0 +1,37 @@
+using Xamarin.Forms;
+
+namespace ZalraLin.Core.Controls
+{
+    // Like LabelWithTitleAndLink, without the link.
+    public class LabelWithTitle : StackLayout
+    {
+        public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(LabelWithTitle), string.Empty);
+        public static readonly BindableProperty ValueProperty = BindableProperty.Create(nameof(Value), typeof(string), typeof(LabelWithTitle), string.Empty);
+
+        public LabelWithTitle()
+        {
+            Spacing = 0;
+            Children.Add(CreateLabel("LightGreyTitleLabel", nameof(Title)));
+            Children.Add(CreateLabel("MediumTitleLabel", nameof(Value)));
+        }
+
+        public string Title
+        {
+            get => (string)GetValue(TitleProperty);
+            set => SetValue(TitleProperty, value);
+        }
+
+        public string Value
+        {
+            get => (string)GetValue(ValueProperty);
+            set => SetValue(ValueProperty, value);
+        }
+
+        private Label CreateLabel(string style, string path)
+        {
+            var label = new Label { Style = (Style)Application.Current.Resources[style] };
+            label.SetBinding(Label.TextProperty, new Binding(path, source: this));
+            return label;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace ZalraLin.Core.Messages
+{
+    public class SearchModeChangedMessage
+    {
+        public SearchModeChangedMessage(bool isSearchMode)
+        {
+            IsSearchMode = isSearchMode;
+        }
+
+        public bool IsSearchMode { get; }
+    }
+}

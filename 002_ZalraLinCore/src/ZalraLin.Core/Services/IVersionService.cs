@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace ZalraLin.Core.Services
+{
+    public interface IVersionService
+    {
+        Task<bool> ShouldShowUpdate();
+    }
+}
