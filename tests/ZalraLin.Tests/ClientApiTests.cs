@@ -6,10 +6,12 @@ using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Amp.Caching;
+using Amp.Forms.Ioc;
 using Xunit;
 using ZalraLin.Api;
 using ZalraLin.Client.Extensions;
 using ZalraLin.Client.Models.Requests;
+using ZalraLin.Core;
 using ZalraLin.Settings;
 using ZalraLin.Tests.Support;
 
@@ -19,14 +21,22 @@ namespace ZalraLin.Tests
     public class ClientApiTests : IClassFixture<ApiFixture>
     {
         private readonly ApiFixture _api;
-        private readonly FileCacheService _cache;
+        private readonly string _folder;
+        private readonly ICacheService _cache;
         private readonly HttpClient _client;
 
         public ClientApiTests(ApiFixture api)
         {
             _api = api;
-            _cache = new FileCacheService(Path.Combine(api.CacheFolder, Guid.NewGuid().ToString("N")));
-            _client = ApiFixture.CreateClient(_cache);
+            _folder = Path.Combine(api.CacheFolder, Guid.NewGuid().ToString("N"));
+            (_cache, _client) = StartContainer(_folder);
+        }
+
+        // The app's cache and HttpClient as the program joins them: Amp's container with CoreModule.
+        private static (ICacheService, HttpClient) StartContainer(string folder)
+        {
+            AppContainer.Build(folder, CoreModule.InitCoreModule);
+            return (AppContainer.Resolve<ICacheService>(), AppContainer.Resolve<HttpClient>());
         }
 
         [Fact]
@@ -111,9 +121,10 @@ namespace ZalraLin.Tests
             var before = await _cache.Get<string>("sc_auth");
 
             // A new API token store, as after an app restart: the first request fetches GoCamping/GetToken.
-            var profile = await ApiFixture.CreateClient(_cache).GetCurrentProfile();
+            var (cache, client) = StartContainer(_folder);
+            var profile = await client.GetCurrentProfile();
 
-            var after = await _cache.Get<string>("sc_auth");
+            var after = await cache.Get<string>("sc_auth");
             Assert.False(string.IsNullOrEmpty(before));
             Assert.NotEqual(before, after);
             Assert.True(profile.IsSuccessful);
