@@ -201,6 +201,7 @@ namespace Xamarin.Forms.Platform.Android
                 {
                     _again = false;
                     _chain = VisiblePages();
+                    LayOut(_chain.FirstOrDefault());
                     foreach (var page in _shown.Where(p => !_chain.Contains(p)).Reverse().ToList())
                     {
                         _shown.Remove(page);
@@ -232,6 +233,17 @@ namespace Xamarin.Forms.Platform.Android
                 _refreshing = false;
             }
             Phone.ShowScreen(Describe());
+        }
+
+        // The screen gives the shown root page its size in device-independent units; its layouts pass it down.
+        static void LayOut(Page root)
+        {
+            var display = global::Xamarin.Essentials.DeviceDisplay.MainDisplayInfo;
+            var screen = new Rectangle(0, 0, display.Width / display.Density, display.Height / display.Density);
+            if (root != null && (root.Width != screen.Width || root.Height != screen.Height))
+            {
+                root.Layout(screen);
+            }
         }
 
         // The top modal page (else the main page), then down through the current page of each navigation or multi page.

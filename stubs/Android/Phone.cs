@@ -238,6 +238,7 @@ namespace Android.App
             Activity = null;
             Xamarin.Forms.Forms.Context = null;
             Xamarin.FormsMaps.IsInitialized = false;
+            Xamarin.Forms.MessagingCenter.Clear();
             _screen = Nothing;
         }
 

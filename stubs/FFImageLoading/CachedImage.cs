@@ -1,6 +1,7 @@
-// Stands in for FFImageLoading.Forms (not served here): CachedImage as a view that reports each new source as loaded; no drawing.
+// Stands in for FFImageLoading.Forms (not served here): CachedImage as a view that reports each new source as loaded, with a PNG's own size; no drawing.
 using System;
 using System.Globalization;
+using System.Net.Http;
 using Xamarin.Forms;
 
 namespace FFImageLoading
@@ -41,6 +42,8 @@ namespace FFImageLoading.Forms
         public static readonly BindableProperty DownsampleToViewSizeProperty = BindableProperty.Create(nameof(DownsampleToViewSize), typeof(bool), typeof(CachedImage), false);
         public static readonly BindableProperty CacheDurationProperty = BindableProperty.Create(nameof(CacheDuration), typeof(TimeSpan?), typeof(CachedImage), null);
 
+        private static readonly HttpClient _client = new HttpClient();
+
         public event EventHandler<CachedImageEvents.SuccessEventArgs> Success;
 
         public event EventHandler<CachedImageEvents.FinishedEventArgs> FinishedAnimation;
@@ -77,15 +80,39 @@ namespace FFImageLoading.Forms
 
         public bool InvalidateLayoutAfterLoaded { get; set; }
 
-        // Nothing is decoded here, so the image's own size is unknown (0 x 0).
-        private void OnSourceChanged(ImageSource source)
+        // The size comes from the PNG header (IHDR width and height) of an image downloaded from a URI; other images report 0 x 0.
+        // A download that fails loads nothing.
+        private async void OnSourceChanged(ImageSource source)
         {
             if (source == null || source is FileImageSource file && string.IsNullOrEmpty(file.File) || source is UriImageSource uri && uri.Uri == null)
             {
                 return;
             }
 
-            Success?.Invoke(this, new CachedImageEvents.SuccessEventArgs(new ImageInformation()));
+            var information = new ImageInformation();
+            if (source is UriImageSource uriSource)
+            {
+                byte[] image;
+                try
+                {
+                    image = await _client.GetByteArrayAsync(uriSource.Uri);
+                }
+                catch (HttpRequestException)
+                {
+                    return;
+                }
+                if (Source != source)
+                {
+                    return;
+                }
+                if (image.Length >= 24 && image[1] == 'P' && image[2] == 'N' && image[3] == 'G')
+                {
+                    information.OriginalWidth = image[16] << 24 | image[17] << 16 | image[18] << 8 | image[19];
+                    information.OriginalHeight = image[20] << 24 | image[21] << 16 | image[22] << 8 | image[23];
+                }
+            }
+
+            Success?.Invoke(this, new CachedImageEvents.SuccessEventArgs(information));
             FinishedAnimation?.Invoke(this, new CachedImageEvents.FinishedEventArgs());
         }
     }

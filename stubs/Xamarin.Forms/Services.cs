@@ -1,7 +1,10 @@
 // Stands in for Xamarin.Forms (not served here): Device, MessagingCenter and the registration attributes the Android head uses.
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using Xamarin.Forms.Internals;
+
+[assembly: InternalsVisibleTo("Mono.Android")]
 
 namespace Xamarin.Forms
 {
@@ -72,6 +75,15 @@ namespace Xamarin.Forms
         public static void Unsubscribe<TSender>(object subscriber, string message) where TSender : class
         {
             Remove((message, typeof(TSender), null), subscriber);
+        }
+
+        // The subscriptions end with the app's process (the device stand-in's Phone.Stop).
+        internal static void Clear()
+        {
+            lock (Subscriptions)
+            {
+                Subscriptions.Clear();
+            }
         }
 
         static void Add((string, Type, Type) key, object subscriber, object source, Action<object, object> callback)

@@ -45,7 +45,7 @@ namespace ZalraLin.Core
             presenter.BackgroundColor = Color.White;
             layout.Children.Add(presenter);
 
-            banner.SetBinding(ConnectivityBanner.HasLostConnectionProperty, new TemplateBinding("BindingContext.DataContext.HasLostConnection"));
+            banner.SetBinding(ConnectivityBanner.HasLostConnectionProperty, new TemplateBinding("BindingContext.HasLostConnection"));
             layout.Children.Add(banner);
 
             return layout;

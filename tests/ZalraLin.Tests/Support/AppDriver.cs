@@ -10,6 +10,8 @@ using Xamarin.Essentials;
 using Xamarin.Facebook;
 using Xamarin.Forms;
 using Xunit;
+using ZalraLin.Core.Cells;
+using ZalraLin.Core.Controls;
 using ZalraLin.Core.Pages;
 using ZalraLin.Core.ViewModels;
 using ZalraLin.Droid;
@@ -175,5 +177,30 @@ namespace ZalraLin.Tests.Support
         public void Run(Action action) => Phone.Run(action);
 
         public T Run<T>(Func<T> func) => Phone.Run(func);
+
+        // The texts of the labels the user sees under root (the label and all its parents visible).
+        public string[] ShownTexts(Element root) => Run(() => root.Descendants().OfType<Label>().Where(IsShown).Select(label => label.Text).ToArray());
+
+        public bool IsShown(Element element) => Run(() =>
+        {
+            for (; element != null; element = element.Parent)
+            {
+                if (element is VisualElement visual && !visual.IsVisible)
+                {
+                    return false;
+                }
+            }
+            return true;
+        });
+
+        // From Home (on top): the camping card of the listed campground of that name.
+        public CampingCardPage OpenCampground(string name)
+        {
+            var list = One<InfiniteListView>(Top<HomePage>());
+            var index = -1;
+            Wait(() => (index = Run(() => list.Descendants().OfType<CampingCell>().ToList().FindIndex(cell => ShownTexts(cell).Contains(name)))) >= 0);
+            TapRow(list, index);
+            return Top<CampingCardPage>();
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using Acr.UserDialogs;
 using Amp.Forms.Commands;
 using Amp.Forms.Navigation;
@@ -25,6 +26,8 @@ namespace ZalraLin.Core.ViewModels
             }
         }
 
+        public Func<bool> ValidateEmail => () => ValidationHelper.IsValidEmail(Email);
+
         public AsyncCommand ResetPasswordCommand => _resetPasswordCommand ?? (_resetPasswordCommand = new AsyncCommand(async () =>
         {
             var result = await Client.ResetPassword(Email, AppConfig.Instance.BaseAddress)
@@ -47,6 +50,6 @@ namespace ZalraLin.Core.ViewModels
                 await UserDialogs.Instance.AlertAsync(Master.generic_error_message, Master.generic_error_title);
             }
 
-        }, () => !string.IsNullOrWhiteSpace(Email)));
+        }, () => ValidateEmail()));
     }
 }

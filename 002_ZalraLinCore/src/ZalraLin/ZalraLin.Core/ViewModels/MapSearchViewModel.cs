@@ -43,7 +43,7 @@ namespace ZalraLin.Core.ViewModels
             }
             else
             {
-                var result = await Client.GetCampings();
+                var result = await Client.GetCampings(showAll: true);
                 if (!result.IsSuccessful)
                 {
                     UserDialogs.Instance.Alert(Master.generic_error_message, Master.generic_error_title);

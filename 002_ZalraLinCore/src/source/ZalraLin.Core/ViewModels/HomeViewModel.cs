@@ -86,6 +86,16 @@ namespace ZalraLin.Core.ViewModels
 
         public override async Task OnAppearing(bool _firstTime)
         {
+            await base.OnAppearing(_firstTime);
+            _searchSubscription.Disposable = _querySubject.Throttle(TimeSpan.FromMilliseconds(500))
+                 .ObserveOn(SynchronizationContext.Current)
+                 .SelectMany(async query =>
+                 {
+                     await AutoCompleteSearch(query).WithBusy(this);
+                     return Unit.Default;
+                 })
+                 .LogException(Logger)
+                 .Subscribe();
             try
             {
                 if (_firstTime)
@@ -110,15 +120,6 @@ namespace ZalraLin.Core.ViewModels
                         }
                     }
                 }
-                _searchSubscription.Disposable = _querySubject.Throttle(TimeSpan.FromMilliseconds(500))
-                     .ObserveOn(SynchronizationContext.Current)
-                     .SelectMany(async query =>
-                     {
-                         await AutoCompleteSearch(query).WithBusy(this);
-                         return Unit.Default;
-                     })
-                     .LogException(Logger)
-                     .Subscribe();
             }
             catch (Exception)
             {
@@ -494,7 +495,13 @@ namespace ZalraLin.Core.ViewModels
             BannerUrl = await _bannerService.GetBanner(CouponMode);
             EmptyOrLoadingTitle = Master.search_loading_state;
             Position = await GetCurrentLocation();
-            var serverResult = await Client.GetCampings(pageIndex, false, SelectedFilters.Select(selectedFilter => new KeyValuePair<string, string>(selectedFilter.Key, selectedFilter.Value.Criteria.Value)).ToList(), SearchWithGoZalraLinOn, SearchNearby, Position.Latitude, Position.Longitude, SearchRequest);
+            if (SearchNearby && Position == null)
+            {
+                SearchNearby = false;
+                UserDialogs.Instance.AlertAsync(Master.search_no_geoloc).FireAndForget();
+                return;
+            }
+            var serverResult = await Client.GetCampings(pageIndex, false, SelectedFilters.Select(selectedFilter => new KeyValuePair<string, string>(selectedFilter.Key, selectedFilter.Value.Criteria.Value)).ToList(), SearchWithGoZalraLinOn, SearchNearby, Position?.Latitude, Position?.Longitude, SearchRequest);
             if (await serverResult.CheckIsNotConnectedAndDisplayError(showError))
             {
                 return;
