@@ -89,10 +89,12 @@ namespace ZalraLin.Tests
             _app.Wait(() => Campgrounds(page) == "Lakeview Blue Heron Campground 1, Pine Ridge Pine Hollow Camping 1, Lakeview Moose Meadow Campground 1");
             _app.Wait(() => !_app.Run(() => list.IsRefreshing));
 
-            // Offline: a refresh is refused with the connectivity alert; after a restart the saved copy shows.
+            // Offline: the banner shows, a refresh is refused with the connectivity alert; after a restart the saved copy shows.
             Connectivity.SetNetworkAccess(NetworkAccess.None);
             try
             {
+                var banner = _app.One<ConnectivityBanner>(page);
+                _app.Wait(() => _app.IsShown(banner));
                 _app.PullToRefresh(list);
                 _app.Wait(() => _app.LastAlert?.Message == Master.connectivity_error_message);
                 _app.Restart();
@@ -226,6 +228,17 @@ namespace ZalraLin.Tests
             }
             _app.PullToRefresh(_app.One<ListView>(page));
             _app.Wait(() => Offers(page) == "3 nights for the price of 2, Yurt weekend -30%, Free breakfast, Cabin midweek -25%");
+
+            var banner = _app.One<ConnectivityBanner>(page);
+            Connectivity.SetNetworkAccess(NetworkAccess.None);
+            try
+            {
+                _app.Wait(() => _app.IsShown(banner));
+            }
+            finally
+            {
+                Connectivity.SetNetworkAccess(NetworkAccess.Internet);
+            }
         }
 
         private string Offers(LastMinuteOffersPage page) => _app.Run(() =>

@@ -102,6 +102,7 @@ namespace ZalraLin.Core.ViewModels
 		#region Actions
 		public override async Task OnAppearing(bool _firstTime)
 		{
+			await base.OnAppearing(_firstTime);
 			if (_firstTime)
 			{
 				if (GuestModeService.IsGuestMode)

@@ -64,6 +64,7 @@ namespace ZalraLin.Core.ViewModels
 
         public override async Task OnAppearing(bool _firstTime)
         {
+            await base.OnAppearing(_firstTime);
             if (_firstTime)
             {
                 await GetLastMinuteOffers().WithProgress();
