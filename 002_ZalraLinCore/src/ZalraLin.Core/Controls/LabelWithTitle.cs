@@ -8,11 +8,15 @@ namespace ZalraLin.Core.Controls
         public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(LabelWithTitle), string.Empty);
         public static readonly BindableProperty ValueProperty = BindableProperty.Create(nameof(Value), typeof(string), typeof(LabelWithTitle), string.Empty);
 
-        public LabelWithTitle()
+        public LabelWithTitle() : this("LightGreyTitleLabel", "MediumTitleLabel")
+        {
+        }
+
+        protected LabelWithTitle(string titleStyle, string valueStyle)
         {
             Spacing = 0;
-            Children.Add(CreateLabel("LightGreyTitleLabel", nameof(Title)));
-            Children.Add(CreateLabel("MediumTitleLabel", nameof(Value)));
+            Children.Add(CreateLabel(titleStyle, nameof(Title)));
+            Children.Add(CreateLabel(valueStyle, nameof(Value)));
         }
 
         public string Title
@@ -29,7 +33,7 @@ namespace ZalraLin.Core.Controls
 
         private Label CreateLabel(string style, string path)
         {
-            var label = new Label { Style = (Style)Application.Current.Resources[style] };
+            var label = new Label { Style = (Style)Application.Current.Resources[style], HorizontalOptions = LayoutOptions.Start };
             label.SetBinding(Label.TextProperty, new Binding(path, source: this));
             return label;
         }
