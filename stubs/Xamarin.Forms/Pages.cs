@@ -186,15 +186,7 @@ namespace Xamarin.Forms
 
         internal virtual View TemplatedContent => null;
 
-        void OnControlTemplateChanged()
-        {
-            RemoveLogicalChild(TemplatedContent);
-            _templateRoot = TemplateUtilities.Apply(this, _templateRoot, ControlTemplate);
-            if (_templateRoot == null)
-            {
-                AddLogicalChild(TemplatedContent);
-            }
-        }
+        void OnControlTemplateChanged() => _templateRoot = TemplateUtilities.Apply(this, _templateRoot, ControlTemplate, TemplatedContent);
     }
 
     [ContentProperty("Content")]

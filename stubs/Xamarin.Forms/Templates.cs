@@ -88,11 +88,14 @@ namespace Xamarin.Forms
     // Builds a ControlTemplate's tree as the only logical child of its owner (a TemplatedPage or TemplatedView).
     internal static class TemplateUtilities
     {
-        public static View Apply(Element owner, View oldRoot, ControlTemplate template)
+        // Swaps the template's visual tree in for the owner's own content (or back, without a template).
+        public static View Apply(Element owner, View oldRoot, ControlTemplate template, View content)
         {
             owner.RemoveLogicalChild(oldRoot);
+            owner.RemoveLogicalChild(content);
             if (template == null)
             {
+                owner.AddLogicalChild(content);
                 return null;
             }
             var root = (View)template.CreateContent();
