@@ -81,8 +81,8 @@ namespace ZalraLin.Tests
             var toggle = _app.One<Grid>(home, grid => grid.GestureRecognizers.Any() && grid.Children.OfType<Frame>().Any());
             var badge = _app.Run(() => toggle.Children.OfType<Label>().Single());
             var electricity = _app.Button(home, "Electricity");
-            _app.Wait(() => Names(list).Length == 10);
-            var firstPage = Names(list);
+            _app.Wait(() => _app.CampgroundNames(list).Length == 10);
+            var firstPage = _app.CampgroundNames(list);
 
             // The filters show on a first start; the filters button hides and shows them.
             _app.Tap(toggle);
@@ -121,17 +121,16 @@ namespace ZalraLin.Tests
             Expect(list, badge, "4", data.Campgrounds.Where(g => g.Amps.Contains(50) && g.Type == "park" && g.Coupons.Count > 0 && g.City == "Maple Falls"));
 
             _app.Tap(_app.Button(home, Master.home_filters_clear));
-            _app.Wait(() => Names(list).SequenceEqual(firstPage) && !_app.Run(() => badge.IsVisible));
+            _app.Wait(() => _app.CampgroundNames(list).SequenceEqual(firstPage) && !_app.Run(() => badge.IsVisible));
         }
 
         private void Expect(ListView list, Label badge, string count, IEnumerable<Campground> expected)
         {
             var names = expected.Select(g => g.Name).OrderBy(n => n).ToArray();
             Assert.NotEmpty(names);
-            _app.Wait(() => Names(list).OrderBy(n => n).SequenceEqual(names) && _app.Run(() => badge.IsVisible && badge.Text == count));
+            _app.Wait(() => _app.CampgroundNames(list).OrderBy(n => n).SequenceEqual(names) && _app.Run(() => badge.IsVisible && badge.Text == count));
         }
 
-        private string[] Names(ListView list) => _app.Run(() => list.Descendants().OfType<CampingCell>().Select(cell => cell.FindByName<Label>("lblName").Text).ToArray());
     }
 
     public class TextSearchTests : IClassFixture<AppDriver>
@@ -149,8 +148,8 @@ namespace ZalraLin.Tests
             var list = _app.One<InfiniteListView>(home);
             var searchBar = _app.One<SearchBar>(home);
             var suggestions = _app.One<ListView>(home, view => view.IsGroupingEnabled);
-            _app.Wait(() => Names(list).Length == 10);
-            var firstPage = Names(list);
+            _app.Wait(() => _app.CampgroundNames(list).Length == 10);
+            var firstPage = _app.CampgroundNames(list);
 
             _app.Run(() => searchBar.Focus());
             Assert.True(_app.Run(() => suggestions.IsVisible && !list.IsVisible));
@@ -166,22 +165,21 @@ namespace ZalraLin.Tests
             // Pick the city: the list shows its campgrounds and the pill its name; the pill clears it.
             _app.TapRow(suggestions, 0, 0);
             var pill = _app.Button(home, "Lakeview");
-            _app.Wait(() => Names(list).OrderBy(n => n).SequenceEqual(data.Campgrounds.Where(g => g.City == "Lakeview").Select(g => g.Name).OrderBy(n => n)));
+            _app.Wait(() => _app.CampgroundNames(list).OrderBy(n => n).SequenceEqual(data.Campgrounds.Where(g => g.City == "Lakeview").Select(g => g.Name).OrderBy(n => n)));
             Assert.True(_app.Run(() => list.IsVisible && !suggestions.IsVisible && searchBar.Text == null));
             _app.Tap(pill);
-            _app.Wait(() => Names(list).SequenceEqual(firstPage) && !_app.Run(() => ((View)pill.Parent).IsVisible));
+            _app.Wait(() => _app.CampgroundNames(list).SequenceEqual(firstPage) && !_app.Run(() => ((View)pill.Parent).IsVisible));
 
             // The search key takes the first suggestion.
             _app.Run(() => searchBar.Focus());
             _app.Run(() => searchBar.Text = "birch");
             _app.Wait(() => Labels(suggestions).SequenceEqual(new[] { "Campgrounds", "Birch Point Family Camp", "Silver Birch Campground" }));
             _app.Run(searchBar.OnSearchButtonPressed);
-            _app.Wait(() => Names(list).SequenceEqual(new[] { "Birch Point Family Camp" }) && _app.Run(() => pill.Text == "Birch Point Family Camp"));
+            _app.Wait(() => _app.CampgroundNames(list).SequenceEqual(new[] { "Birch Point Family Camp" }) && _app.Run(() => pill.Text == "Birch Point Family Camp"));
         }
 
         private string[] Labels(ListView list) => _app.Run(() => list.Descendants().OfType<Label>().Select(label => label.Text).ToArray());
 
-        private string[] Names(ListView list) => _app.Run(() => list.Descendants().OfType<CampingCell>().Select(cell => cell.FindByName<Label>("lblName").Text).ToArray());
     }
 
     public class MapSearchTests : IClassFixture<AppDriver>

@@ -202,5 +202,8 @@ namespace ZalraLin.Tests.Support
             TapRow(list, index);
             return Top<CampingCardPage>();
         }
+
+        // The campground names the list shows, in order.
+        public string[] CampgroundNames(ListView list) => Run(() => list.Descendants().OfType<CampingCell>().Select(cell => cell.FindByName<Label>("lblName").Text).ToArray());
     }
 }
