@@ -3,10 +3,8 @@ using System.Threading.Tasks;
 using Acr.UserDialogs;
 using Amp.Forms.Commands;
 using Amp.Forms.Navigation;
-using Xamarin.Forms;
 using ZalraLin.Client.Extensions;
 using ZalraLin.Core.Extensions;
-using ZalraLin.Core.Messages;
 using ZalraLin.Localization;
 
 namespace ZalraLin.Core.ViewModels
@@ -117,7 +115,6 @@ namespace ZalraLin.Core.ViewModels
                 return;
             }
 
-            MessagingCenter.Send(this, "HasCouponBookMessage", new HasCouponBookMessage(true));
             await UserDialogs.Instance.AlertAsync(Master.couponbookpreviewpurchase_purchased);
             await Close();
         }
