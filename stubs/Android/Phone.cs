@@ -3,6 +3,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -66,6 +67,11 @@ namespace Android.App
                 throw new InvalidOperationException("The phone is already running an app; stop it first.");
             }
             Apk = apk;
+            // A real phone always has a locale: where the process has none (the invariant culture), the app runs in en-US.
+            if (CultureInfo.CurrentCulture.Equals(CultureInfo.InvariantCulture))
+            {
+                CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("en-US");
+            }
             var manifest = apk.GetManifestResourceNames().FirstOrDefault(n => n.EndsWith("AndroidManifest.xml", StringComparison.Ordinal));
             using (var stream = manifest == null ? null : apk.GetManifestResourceStream(manifest))
             {

@@ -100,8 +100,8 @@ namespace ZalraLin.Api
                 return Json(Session(account));
             });
 
-            Map("POST", "GoCampingAccount/ResetPassword", c =>
-                Status(c.Data.FindByEmail(c.Header("sc_userName")) is { Disabled: false } ? 200 : 404));
+            // The same answer for every address, as the app's confirmation says; this stand-in sends no mail.
+            Map("POST", "GoCampingAccount/ResetPassword", c => Status(200));
 
             Map("GET", "GoCampingAccount/GetProfilInformation", c =>
                 c.User is { } user ? Json(new Profile { EmailAddress = user.Email, FullName = user.FullName }) : Status(401));

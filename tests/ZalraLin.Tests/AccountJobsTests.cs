@@ -109,6 +109,7 @@ namespace ZalraLin.Tests
             Type(register, "ConfirmEmailEntry", "Camper@zalralin.test");
             Type(register, "ConfirmPasswordEntry", "Rita2026!");
             _app.Wait(() => Error(register, "EmailEntry") == Master.register_error_user_exists);
+            Assert.False(Enabled(registerButton));
 
             Type(register, "EmailEntry", "rita@zalralin.test");
             Type(register, "ConfirmEmailEntry", "rita@zalralin.test");
@@ -126,7 +127,7 @@ namespace ZalraLin.Tests
         public ResetPasswordTests(AppDriver app) : base(app) { }
 
         [Fact]
-        public void Reset_password_checks_the_email_then_confirms_and_goes_back_to_login()
+        public void Reset_password_checks_the_email_then_confirms_for_any_address_and_goes_back_to_login()
         {
             _app.Start();
             _app.TapProfile();
@@ -140,7 +141,7 @@ namespace ZalraLin.Tests
             Assert.False(Enabled(resetButton));
             Assert.Null(_app.LastAlert);
 
-            Type(reset, "EmailEntry", "camper@zalralin.test");
+            Type(reset, "EmailEntry", "nobody@zalralin.test");
             _app.Top<LoginPage>();
             _app.Wait(() => _app.LastAlert?.Title == Master.forgotten_password_confirmation_title);
         }
@@ -166,6 +167,7 @@ namespace ZalraLin.Tests
                 var emailPage = _app.Top<FacebookEmailPage>();
                 Type(emailPage, "EmailEntry", "fiona@zalralin.test");
                 _app.Wait(() => Error(emailPage, "EmailEntry") == Master.facebookemail_error_user_exists);
+                Assert.False(Enabled(_app.Button(emailPage, Master.facebookemail_register)));
 
                 Type(emailPage, "EmailEntry", "noah@zalralin.test");
                 WaitSignedIn();

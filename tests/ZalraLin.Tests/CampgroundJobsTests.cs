@@ -111,14 +111,14 @@ namespace ZalraLin.Tests
             _app.Toggle(_app.One<Switch>(home), true);
             Expect(list, badge, "3", data.Campgrounds.Where(g => g.Amps.Contains(50) && g.Type == "park" && g.Coupons.Count > 0));
 
-            // Nearby without a location says so and changes nothing; from Maple Falls no other town is within reach.
-            var nearby = _app.Button(home, Master.search_nearby);
-            _app.Tap(nearby);
+            // From Maple Falls no other town is within reach; once the location is lost, a refresh says so, turns Nearby off and reloads.
+            Geolocation.SetLocation(new Location(48.4, -71.1));
+            _app.Tap(_app.Button(home, Master.search_nearby));
+            Expect(list, badge, "4", data.Campgrounds.Where(g => g.Amps.Contains(50) && g.Type == "park" && g.Coupons.Count > 0 && g.City == "Maple Falls"));
+            Geolocation.SetLocation(null);
+            _app.PullToRefresh(list);
             _app.Wait(() => _app.LastAlert?.Message == Master.search_no_geoloc);
             Expect(list, badge, "3", data.Campgrounds.Where(g => g.Amps.Contains(50) && g.Type == "park" && g.Coupons.Count > 0));
-            Geolocation.SetLocation(new Location(48.4, -71.1));
-            _app.Tap(nearby);
-            Expect(list, badge, "4", data.Campgrounds.Where(g => g.Amps.Contains(50) && g.Type == "park" && g.Coupons.Count > 0 && g.City == "Maple Falls"));
 
             _app.Tap(_app.Button(home, Master.home_filters_clear));
             _app.Wait(() => _app.CampgroundNames(list).SequenceEqual(firstPage) && !_app.Run(() => badge.IsVisible));

@@ -53,6 +53,7 @@ namespace ZalraLin.Tests
             var carousel = _app.One<CarouselView>(tutorial);
             var cells = _app.Run(() => carousel.Descendants().Where(cell => cell.Parent == carousel).Select(cell => cell.GetType()).ToArray());
             Assert.Equal(new[] { typeof(FirstTutorialPageCell), typeof(SecondTutorialPageCell), typeof(ThirdTutorialPageCell) }, cells);
+            Assert.Equal("onboarding01_EN.png", _app.Run(() => ((FileImageSource)carousel.Descendants().OfType<Image>().First().Source).File));
             _app.Tap(tutorial.ToolbarItems.Single());
             _app.Top<HomePage>();
 

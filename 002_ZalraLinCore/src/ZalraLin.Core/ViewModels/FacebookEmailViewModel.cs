@@ -48,7 +48,11 @@ namespace ZalraLin.Core.ViewModels
         public bool UserAlreadyExists
         {
             get => this._userAlreadyExists;
-            set => SetProperty(ref _userAlreadyExists, value);
+            set
+            {
+                SetProperty(ref _userAlreadyExists, value);
+                EditUserNameCommand.RaiseCanExecuteChanged();
+            }
         }
 
         public AsyncCommand EditUserNameCommand => this._editUserNameCommand ??

@@ -96,7 +96,11 @@ namespace ZalraLin.Core.ViewModels
         public bool UserAlreadyExists
         {
             get => _userAlreadyExists;
-            set => SetProperty(ref _userAlreadyExists, value);
+            set
+            {
+                SetProperty(ref _userAlreadyExists, value);
+                RegisterCommand.RaiseCanExecuteChanged();
+            }
         }
 
         public Func<bool> ValidateName => () => !string.IsNullOrWhiteSpace(Name);

@@ -58,6 +58,12 @@ namespace ZalraLin.Core.ViewModels
                 {
                     CouponGuide = getCouponGuideResult.Payload;
                 }
+
+                var currentCampaignResult = await Client.GetCurrentCampaign();
+                if (currentCampaignResult.IsSuccessful)
+                {
+                    CampaignYear = currentCampaignResult.Payload;
+                }
             }
         }
 

@@ -499,7 +499,6 @@ namespace ZalraLin.Core.ViewModels
             {
                 SearchNearby = false;
                 UserDialogs.Instance.AlertAsync(Master.search_no_geoloc).FireAndForget();
-                return;
             }
             var serverResult = await Client.GetCampings(pageIndex, false, SelectedFilters.Select(selectedFilter => new KeyValuePair<string, string>(selectedFilter.Key, selectedFilter.Value.Criteria.Value)).ToList(), SearchWithGoZalraLinOn, SearchNearby, Position?.Latitude, Position?.Longitude, SearchRequest);
             if (await serverResult.CheckIsNotConnectedAndDisplayError(showError))
