@@ -214,8 +214,12 @@ namespace ZalraLin.Tests
             _app.Toggle(_app.One<Switch>(home), true);
             var withCoupons = data.Campgrounds.Where(g => g.Coupons.Count > 0).Select(g => g.Name).ToList();
             _app.Wait(() => _app.Run(() => home.Descendants().OfType<CampingCell>().Count()) == withCoupons.Count);
+            // Rebound to its context, the map button still opens one map a tap.
+            _app.Run(() => { var context = mapButton.BindingContext; mapButton.BindingContext = null; mapButton.BindingContext = context; });
             _app.Tap(mapButton);
             OpenedMap(withCoupons);
+            _app.Back();
+            _app.Top<HomePage>();
         }
 
         private GoogleMap OpenedMap(IEnumerable<string> names)
@@ -301,7 +305,10 @@ namespace ZalraLin.Tests
             _app.Wait(() => UserDialogs.Instance.Shown.Any(d => d.Kind == "Confirm" && d.Message == $"{Master.camping_call} {g.Info.Phone}"));
             UserDialogs.Instance.ConfirmAnswer = true;
 
-            _app.Tap(Link(card, Master.camping_phone));
+            // Rebound to its context, the link still runs its command once a tap.
+            var phone = Link(card, Master.camping_phone);
+            _app.Run(() => { var context = phone.BindingContext; phone.BindingContext = null; phone.BindingContext = context; });
+            _app.Tap(phone);
             _app.Tap(Link(card, Master.camping_toll_free_phone));
             _app.Tap(_app.Button(card, Master.camping_get_there));
             _app.Tap(Link(card, Master.camping_website));

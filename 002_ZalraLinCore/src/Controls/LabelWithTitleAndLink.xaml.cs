@@ -52,6 +52,7 @@ namespace ZalraLin.Core.Controls
         {
             var label = bindable as LabelWithTitleAndLink;
 
+            label.GestureRecognizers.Clear();
             label.GestureRecognizers.Add(new TapGestureRecognizer
             {
                 Command = new Command(() =>

@@ -115,7 +115,7 @@ namespace ZalraLin.Tests.Support
 
         public void Tap(MenuItem item) => Run(item.Activate);
 
-        public void Tap(View view) => Run(() => view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view));
+        public void Tap(View view) => Run(() => view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(tap => tap.SendTapped(view)));
 
         public void Type(Entry entry, string text) => Run(() =>
         {

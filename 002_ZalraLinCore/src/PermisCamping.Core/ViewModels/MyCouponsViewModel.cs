@@ -108,6 +108,7 @@ namespace ZalraLin.Core.ViewModels
 				if (GuestModeService.IsGuestMode)
 				{
 					Campings.Clear();
+					EmptyOrLoadingTitle = Master.coupons_empty_state;
 					return;
 				}
 				

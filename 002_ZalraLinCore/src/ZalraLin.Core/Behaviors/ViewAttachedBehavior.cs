@@ -13,10 +13,15 @@ namespace ZalraLin.Core.Behaviors
 
         public static void SetCommand(BindableObject view, ICommand value) => view.SetValue(CommandProperty, value);
 
+        // Set once the view holds the tap recognizer, which runs whatever command the view holds at the tap.
+        private static readonly BindableProperty HasTapProperty =
+            BindableProperty.CreateAttached("HasTap", typeof(bool), typeof(ViewAttachedBehavior), false);
+
         private static void OnCommandChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            if (oldValue == null && bindable is View view)
+            if (bindable is View view && !(bool)view.GetValue(HasTapProperty))
             {
+                view.SetValue(HasTapProperty, true);
                 view.GestureRecognizers.Add(new TapGestureRecognizer
                 {
                     Command = new Command(() =>

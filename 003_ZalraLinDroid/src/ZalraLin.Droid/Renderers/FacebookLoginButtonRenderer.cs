@@ -22,6 +22,11 @@ namespace ZalraLin.Droid.Renderers
         {
             base.OnElementChanged(e);
 
+            if (e.OldElement != null || e.NewElement == null)
+            {
+                return;
+            }
+
             LoginManager.Instance?.LogOut();
 
             LoginButton loginButton = new LoginButton(Context);

@@ -12,7 +12,7 @@ namespace Amp.Http
 
         public HttpStatusCode StatusCode { get; private set; }
 
-        public bool IsSuccessful => (int)StatusCode >= 200 && (int)StatusCode <= 299;
+        public bool IsSuccessful => (int)StatusCode >= 200 && (int)StatusCode <= 299 && Exception == null;
 
         public bool IsUnauthorized => StatusCode == HttpStatusCode.Unauthorized;
 
@@ -35,8 +35,10 @@ namespace Amp.Http
                 {
                     result.Payload = JsonConvert.DeserializeObject<T>(body);
                 }
-                catch (JsonException)
+                catch (JsonException exception)
                 {
+                    result.Exception = exception;
+                    result.ErrorMessage = exception.Message;
                 }
             }
             return result;

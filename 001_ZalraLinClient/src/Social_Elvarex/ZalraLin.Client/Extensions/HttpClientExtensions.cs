@@ -287,7 +287,7 @@ namespace ZalraLin.Client.Extensions
 
         public static Task<ServerResult<CouponBookPrice>> GetPrice(this HttpClient client, string promoCode = "")
         {
-            return client.GetAsync($"GoCampingPayment/GetPrice?promoCode={promoCode}").ToServerResult<CouponBookPrice>();
+            return client.GetAsync($"GoCampingPayment/GetPrice?promoCode={Uri.EscapeDataString(promoCode)}").ToServerResult<CouponBookPrice>();
         }
 
 		public static Task<ServerResult<PaymentStatus>> GetPaymentStatus(this HttpClient source, Guid authorizationId)
@@ -297,7 +297,7 @@ namespace ZalraLin.Client.Extensions
 
 		public static Task<ServerResult<AutoCompleteSearch[]>> GetAutoCompleteSearch(this HttpClient client, string query)
 		{
-			return client.GetAsync($"GoCampingSearch/AutoComplete?searchQuery={query}").ToServerResult<AutoCompleteSearch[]>();
+			return client.GetAsync($"GoCampingSearch/AutoComplete?searchQuery={Uri.EscapeDataString(query)}").ToServerResult<AutoCompleteSearch[]>();
 		}
 
 		public static Task<ServerResult<SearchCriterias>> GetSearchCriterias(this HttpClient client)

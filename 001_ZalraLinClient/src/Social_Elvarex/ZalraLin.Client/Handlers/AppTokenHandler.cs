@@ -49,7 +49,8 @@ namespace ZalraLin.Client.Handlers
                     return;
                 }
 
-                var response = await base.SendAsync(new HttpRequestMessage(HttpMethod.Post, AppConfig.Instance.BaseAddress + TokenPath), cancellationToken);
+                using var request = new HttpRequestMessage(HttpMethod.Post, AppConfig.Instance.BaseAddress + TokenPath);
+                using var response = await base.SendAsync(request, cancellationToken);
                 if (response.IsSuccessStatusCode)
                 {
                     _jwtStorage.Store(JsonConvert.DeserializeObject<string>(await response.Content.ReadAsStringAsync(cancellationToken)));

@@ -39,12 +39,12 @@ namespace ZalraLin.Client.Handlers
                                 errorString += $" | Error : {item.Key} - {sub}";
                             }
                         }
-                        _logger.Error(errorString);
                     }
                     catch
                     {
                         // fail silently
                     }
+                    _logger.Error(errorString);
                 }
 
 				return response;

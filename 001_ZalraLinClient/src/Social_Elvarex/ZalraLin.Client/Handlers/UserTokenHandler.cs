@@ -79,7 +79,7 @@ namespace ZalraLin.Client.Handlers
 				request.Headers.Add("sc_auth", authGuid);
 				request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", apiToken);
 
-				var response = await base.SendAsync(request, cancellationToken);
+				using var response = await base.SendAsync(request, cancellationToken);
 
 				if (response.IsSuccessStatusCode)
 				{

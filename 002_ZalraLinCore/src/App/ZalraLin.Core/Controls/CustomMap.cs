@@ -84,7 +84,7 @@ namespace ZalraLin.Core.Controls
             if (newValue != null)
             {
                 var newList = ((IEnumerable<CampingItemViewModel>)newValue).ToList();
-                var oldList = ((IEnumerable<CampingItemViewModel>)oldValue).ToList();
+                var oldList = ((IEnumerable<CampingItemViewModel>)oldValue)?.ToList() ?? new List<CampingItemViewModel>();
 
                 var comparer = new CampingItemViewModelComparer();
                 var toBeAdded = newList.Except(oldList, comparer).ToList();

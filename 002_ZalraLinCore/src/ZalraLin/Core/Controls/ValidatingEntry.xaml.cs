@@ -36,9 +36,9 @@ namespace ZalraLin.Core.Controls
             BindableProperty.Create(nameof(NextEntry), typeof(ValidatingEntry), typeof(ValidatingEntry),
                 defaultValue: null, propertyChanged: OnNextEntryChanged);
 
-        public string NextEntry
+        public ValidatingEntry NextEntry
         {
-            get => (string)GetValue(NextEntryProperty);
+            get => (ValidatingEntry)GetValue(NextEntryProperty);
             set => SetValue(NextEntryProperty, value);
         }
 

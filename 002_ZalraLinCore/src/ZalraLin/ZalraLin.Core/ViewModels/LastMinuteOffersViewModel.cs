@@ -80,12 +80,14 @@ namespace ZalraLin.Core.ViewModels
             if (await hasCouponBookResult.CheckIsNotConnectedAndDisplayError(true))
             {
                 HasCouponBook = false;
+                EmptyOrLoadingTitle = Master.lastminuteoffers_empty_state;
                 return;
             };
 
             if (!hasCouponBookResult.IsSuccessful)
             {
                 HasCouponBook = false;
+                EmptyOrLoadingTitle = Master.lastminuteoffers_empty_state;
                 UserDialogs.Instance.AlertAsync(Master.generic_error_message, Master.generic_error_title).FireAndForget();
                 return;
             }
@@ -113,11 +115,13 @@ namespace ZalraLin.Core.ViewModels
             var profileResult = await Client.GetCurrentProfile();
             if (await profileResult.CheckIsNotConnectedAndDisplayError())
             {
+                EmptyOrLoadingTitle = Master.lastminuteoffers_empty_state;
                 return;
             }
 
             if (!profileResult.IsSuccessful)
             {
+                EmptyOrLoadingTitle = Master.lastminuteoffers_empty_state;
                 UserDialogs.Instance.Alert(Master.generic_error_message, Master.generic_error_title);
                 return;
             }

@@ -167,7 +167,7 @@ namespace ZalraLin.Core.ViewModels
         public AsyncCommand NavigateToRegisterCommand =>
             _navigateToRegisterCommand ?? (_navigateToRegisterCommand = new AsyncCommand(async () =>
             {
-                Amp.Forms.Navigation.NavigationHelper.PushAsync<RegisterViewModel>();
+                await Amp.Forms.Navigation.NavigationHelper.PushAsync<RegisterViewModel>();
 
             }));
         private AsyncCommand _navigateToRegisterCommand;

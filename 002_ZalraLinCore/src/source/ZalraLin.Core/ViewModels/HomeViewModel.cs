@@ -121,9 +121,9 @@ namespace ZalraLin.Core.ViewModels
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception exception)
             {
-
+                Logger.Error(exception, "Error while preparing Home on first appearance");
             }
         }
 
@@ -551,9 +551,14 @@ namespace ZalraLin.Core.ViewModels
             if (query == null || query.Length < 2)
             {
                 AutoCompleteSearchResults.Clear();
+                HasSearchResults = false;
                 return;
             }
             var serverReults = await Client.GetAutoCompleteSearch(query);
+            if (query != _searchQuery)
+            {
+                return;
+            }
 
             if (await serverReults.CheckIsNotConnectedAndDisplayError(false))
             {
