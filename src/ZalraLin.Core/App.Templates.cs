@@ -1,31 +1,7 @@
-using System.Linq.Expressions;
-using System.Net.Http;
-using Amp.Core;
-using Amp.Forms;
-using Amp.Forms.Authentication;
-using Amp.Forms.Ioc;
-using Amp.Forms.Navigation;
-using Amp.Forms.Pages;
 using Amp.Logging;
-using Amp.Logging.Loggers;
-using Bambora.NA.SDK;
-using ZalraLin.Client.Handlers;
 using ZalraLin.Core.Cells;
 using ZalraLin.Core.Controls;
-using ZalraLin.Core.Services;
-using ZalraLin.Core.Services.Impl;
-using ZalraLin.Localization;
-using ZalraLin.Settings;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-using ZalraLin.Core.ViewModels;
-using ZalraLin.Client.Security;
-using ZalraLin.Core.Extensions;
-using FFImageLoading.Svg.Forms;
-using Xamarin.Essentials;
-using Microsoft.AppCenter;
-using Microsoft.AppCenter.Analytics;
-using Microsoft.AppCenter.Crashes;
 
 
 namespace ZalraLin.Core

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Amp.Core;
 using Amp.Forms.Navigation;
 using Amp.Forms.Ioc;
 using Microsoft.AppCenter;

@@ -1,5 +1,4 @@
 using Amp.Caching;
-using Amp.Forms.Navigation;
 using Amp.Http;
 using Autofac;
 using ZalraLin.Client.Handlers;
@@ -8,14 +7,9 @@ using ZalraLin.Core.Handlers;
 using ZalraLin.Core.Services;
 using ZalraLin.Core.Services.Impl;
 using ZalraLin.Settings;
-using FFImageLoading.Svg.Forms;
 using System;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using Xamarin.Forms;
-using Xamarin.Essentials;
-using FFImageLoading;
-using Xamarin.Forms.Internals;
 
 namespace ZalraLin.Core
 {

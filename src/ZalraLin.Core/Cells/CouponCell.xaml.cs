@@ -1,6 +1,4 @@
-using ZalraLin.Client.Models;
 using ZalraLin.Core.Helpers;
-using ZalraLin.Core.ViewModels;
 using ZalraLin.Core.ViewModels.ItemsViewModel;
 using Xamarin.Forms;
 

@@ -1,4 +1,3 @@
-using ZalraLin.Localization;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,6 +1,4 @@
-using System.Reactive.Linq;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ZalraLin.Core.Cells
 {

@@ -1,4 +1,3 @@
-using Xamarin.Forms.Xaml;
 using Xamarin.Forms;
 
 namespace ZalraLin.Core.Controls

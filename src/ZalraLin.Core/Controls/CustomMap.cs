@@ -1,5 +1,4 @@
 using ZalraLin.Core.ViewModels.ItemsViewModel;
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using ZalraLin.Client.Models;
-using Amp.Core;
 using System.Linq;
 using Xamarin.Forms;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using System.Linq;
-using Amp.Core;
 using Xamarin.Forms;
 
 namespace ZalraLin.Core.Converters

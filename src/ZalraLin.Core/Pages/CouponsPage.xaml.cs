@@ -1,5 +1,3 @@
-using Xamarin.Forms;
-
 using ZalraLin.Core.ViewModels;
 
 namespace ZalraLin.Core.Pages

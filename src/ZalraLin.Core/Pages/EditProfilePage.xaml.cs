@@ -1,6 +1,4 @@
 using ZalraLin.Core.ViewModels;
-using ZalraLin.Localization;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace ZalraLin.Core.Pages

@@ -1,13 +1,4 @@
-using Amp.Core;
-using Amp.Logging;
-using Amp.Forms;
-
 using Xamarin.Forms;
-using System.Security.Cryptography.X509Certificates;
-using Amp.Http;
-using Amp.Http.Clients;
-using ZalraLin.Client;
-using Xamarin.Forms.Xaml;
 
 namespace ZalraLin.Core.Pages
 {

@@ -1,5 +1,4 @@
 using ZalraLin.Core.ViewModels;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace ZalraLin.Core.Pages

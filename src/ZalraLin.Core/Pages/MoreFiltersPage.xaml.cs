@@ -1,8 +1,5 @@
-using ZalraLin.Core.Behaviors;
-using ZalraLin.Core.Controls;
 using ZalraLin.Core.ViewModels;
 using ZalraLin.Core.Visuals;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace ZalraLin.Core.Pages

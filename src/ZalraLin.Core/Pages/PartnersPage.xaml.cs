@@ -1,5 +1,3 @@
-using System.Diagnostics.CodeAnalysis;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace ZalraLin.Core.Pages

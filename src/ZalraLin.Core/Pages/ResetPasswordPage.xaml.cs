@@ -1,4 +1,3 @@
-using Amp.Forms.Pages;
 using ZalraLin.Core.ViewModels;
 
 namespace ZalraLin.Core.Pages

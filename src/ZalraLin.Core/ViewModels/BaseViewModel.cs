@@ -2,7 +2,6 @@ using Amp.Caching;
 using Amp.Forms.Ioc;
 using Amp.Forms.Navigation;
 using Amp.Forms.ViewModels;
-using Amp.Logging;
 using ZalraLin.Client.Extensions;
 using ZalraLin.Core.Services;
 using ZalraLin.Core.ViewModels.ItemsViewModel;
@@ -11,7 +10,6 @@ using System;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Xamarin.Forms;
 
 namespace ZalraLin.Core.ViewModels
 {

@@ -1,6 +1,5 @@
 using Amp.Forms.Commands;
 using Amp.Forms.Navigation;
-using Amp.Http;
 using ZalraLin.Client.Extensions;
 using ZalraLin.Client.Models;
 using ZalraLin.Core.Extensions;

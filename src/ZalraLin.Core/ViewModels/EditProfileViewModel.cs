@@ -2,14 +2,12 @@ namespace ZalraLin.Core.ViewModels
 {
     using Amp.Forms.Commands;
     using Amp.Forms.Navigation;
-    using Amp.Http;
     using ZalraLin.Client.Extensions;
     using ZalraLin.Client.Models;
     using ZalraLin.Core.Extensions;
     using ZalraLin.Core.Helpers;
     using ZalraLin.Localization;
     using System;
-    using System.Net;
     using Xamarin.Forms;
 
     using Acr.UserDialogs;

@@ -1,7 +1,6 @@
 namespace ZalraLin.Core.ViewModels
 {
     using Amp.Forms.Commands;
-    using Amp.Http;
     using ZalraLin.Client.Extensions;
     using ZalraLin.Core.Extensions;
     using ZalraLin.Core.Helpers;

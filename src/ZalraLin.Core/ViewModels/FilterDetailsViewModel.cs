@@ -2,7 +2,6 @@ using Amp.Forms.Commands;
 using Amp.Forms.Navigation;
 using ZalraLin.Client.Models;
 using ZalraLin.Core.ViewModels.ItemsViewModel;
-using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;

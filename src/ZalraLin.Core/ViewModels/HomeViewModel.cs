@@ -13,7 +13,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Amp.Forms.Commands;
-using Amp.Core;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;
-using Amp.Core;
 using Amp.Forms.Commands;
 using Acr.UserDialogs;
 using ZalraLin.Core.Extensions;

@@ -1,4 +1,3 @@
-using System;
 using System.Threading.Tasks;
 using ZalraLin.Core.Notifications;
 using ZalraLin.Core.Services;

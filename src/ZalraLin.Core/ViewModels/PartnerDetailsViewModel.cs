@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using Amp.Core;
 using Amp.Forms.Commands;
 using Amp.Forms.Navigation;
 using ZalraLin.Client.Extensions;

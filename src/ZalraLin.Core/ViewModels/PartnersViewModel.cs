@@ -4,7 +4,6 @@ using Amp.Forms.Navigation;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
-using ZalraLin.Client;
 using ZalraLin.Client.Extensions;
 using ZalraLin.Client.Models;
 using ZalraLin.Core.Extensions;

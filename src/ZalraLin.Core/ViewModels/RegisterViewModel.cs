@@ -1,20 +1,13 @@
 using System;
 using System.Net;
-using System.Net.Http;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using Amp.Forms.Commands;
 using Amp.Forms.Navigation;
-using ZalraLin.Client;
 using ZalraLin.Client.Extensions;
 using ZalraLin.Core.Helpers;
 using ZalraLin.Core.Notifications;
-using Amp.Http;
-using Microsoft.AppCenter.Crashes;
-using Xamarin.Essentials;
 using ZalraLin.Core.Extensions;
-using Amp.Forms.Services;
-using ZalraLin.Client.Models;
 using ZalraLin.Localization;
 
 namespace ZalraLin.Core.ViewModels

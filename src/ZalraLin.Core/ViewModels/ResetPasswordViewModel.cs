@@ -2,7 +2,6 @@ using System;
 using Acr.UserDialogs;
 using Amp.Forms.Commands;
 using Amp.Forms.Navigation;
-using ZalraLin.Client;
 using ZalraLin.Client.Extensions;
 using ZalraLin.Core.Extensions;
 using ZalraLin.Core.Helpers;

@@ -1,9 +1,5 @@
-using Amp.Http;
 using Amp.Logging;
-using ZalraLin.Client.Models;
-using ZalraLin.Client.Extensions;
 using ZalraLin.Core.ViewModels.ItemsViewModel;
-using ZalraLin.Localization;
 using Firebase.Storage;
 using System;
 using System.Globalization;

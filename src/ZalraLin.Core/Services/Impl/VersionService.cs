@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Amp.Caching;
 using Amp.Forms.Ioc;
 using ZalraLin.Client.Extensions;
-using ZalraLin.Client.Models;
 using Firebase.Storage;
 using Xamarin.Essentials;
 

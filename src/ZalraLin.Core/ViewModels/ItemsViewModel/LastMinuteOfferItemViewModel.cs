@@ -1,7 +1,6 @@
 using Amp.Forms.ViewModels;
 using ZalraLin.Client.Models;
 using ZalraLin.Localization;
-using ZalraLin.Settings;
 
 namespace ZalraLin.Core.ViewModels.ItemsViewModel
 {

@@ -3,7 +3,6 @@ using Amp.Forms.ViewModels;
 using ZalraLin.Client.Models;
 using ZalraLin.Core.Extensions;
 using ZalraLin.Localization;
-using ZalraLin.Settings;
 
 namespace ZalraLin.Core.ViewModels.ItemsViewModel
 {

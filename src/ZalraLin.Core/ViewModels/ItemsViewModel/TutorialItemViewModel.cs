@@ -2,7 +2,6 @@ using Amp.Forms.Commands;
 using Amp.Forms.Navigation;
 using Amp.Forms.ViewModels;
 using ZalraLin.Localization;
-using System;
 using System.Globalization;
 
 namespace ZalraLin.Core.ViewModels.ItemsViewModel
