@@ -1,12 +1,7 @@
 using System.Linq;
 
-using Amp.Logging;
-
 using Autofac;
-
-using ZalraLin.Core;
 using ZalraLin.Core.Services;
-using ZalraLin.Droid.PlatformImplementation;
 
 namespace ZalraLin.Droid
 {

@@ -1,10 +1,8 @@
-using System;
 using System.Windows.Input;
 using System.ComponentModel;
 using System.Collections.Specialized;
 
 using Android.App;
-using Android.Text;
 using Android.Views;
 using Android.Widget;
 

@@ -1,7 +1,5 @@
 using System;
 using System.Threading.Tasks;
-
-using ZalraLin.Core;
 using ZalraLin.Core.Services;
 
 namespace ZalraLin.Droid.PlatformImplementation

@@ -1,9 +1,6 @@
 using System;
 
 using Android.Content;
-using Android.Net;
-
-using ZalraLin.Core;
 using ZalraLin.Core.Services;
 
 namespace ZalraLin.Droid.PlatformImplementation

@@ -1,17 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
-using Android.App;
 using Android.Content;
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
 using ZalraLin.Core.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
-using Xamarin.Forms.Maps.Android;
 using Xamarin.Forms.Platform.Android;
 using View = Android.Views.View;
 using MapRenderer = Xamarin.Forms.Maps.Android.MapRenderer;
-using Application = Android.App.Application;
 using Android.Views;
 using Android.Widget;
 using ZalraLin.Droid.Renderers;

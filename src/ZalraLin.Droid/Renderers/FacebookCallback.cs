@@ -2,8 +2,6 @@ using System;
 
 using Android.Runtime;
 
-using Java.Lang;
-
 using Xamarin.Facebook;
 
 namespace ZalraLin.Droid.Renderers

@@ -1,7 +1,6 @@
 using Android.Content;
 
 using ZalraLin.Core;
-using ZalraLin.Droid;
 
 using Xamarin.Facebook;
 using Xamarin.Facebook.Login;

@@ -1,9 +1,4 @@
 using Android.Content;
-using Android.Graphics;
-
-using ZalraLin.Droid.Renderers;
-
-using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
 namespace ZalraLin.Droid.Renderers

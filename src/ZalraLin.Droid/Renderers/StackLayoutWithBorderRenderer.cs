@@ -1,6 +1,5 @@
 using Android.Content;
 using Android.Graphics;
-using Android.Views;
 using ZalraLin.Core.Controls;
 using ZalraLin.Droid.Renderers;
 using Xamarin.Forms;
