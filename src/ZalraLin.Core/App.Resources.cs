@@ -3,7 +3,6 @@ using ZalraLin.Core.Converters;
 using ZalraLin.Localization;
 using FFImageLoading.Svg.Forms;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ZalraLin.Core
 {
@@ -325,7 +324,7 @@ namespace ZalraLin.Core
 					new Setter
 					{
 						Property = Button.TextProperty,
-						Value = ((IMarkupExtension)new TranslateExtension { Text = "coupon_buy_title" }).ProvideValue(null)
+						Value = new TranslateExtension { Text = "coupon_buy_title" }.ProvideValue(null)
 					}
 				}
 			});
@@ -338,7 +337,7 @@ namespace ZalraLin.Core
 					new Setter
 					{
 						Property = Button.TextProperty,
-						Value = ((IMarkupExtension)new TranslateExtension { Text = "coupon_download_title" }).ProvideValue(null)
+						Value = new TranslateExtension { Text = "coupon_download_title" }.ProvideValue(null)
 					},
 					new Setter { Property = Button.ImageProperty, Value = new FileImageSource { File = "download" } }
 				}

@@ -14,7 +14,7 @@ namespace ZalraLin.Core.Cells
         {
             InitializeComponent();
 
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 lblCity.HeightRequest = _requiredHeight;
                 layoutBottom.HeightRequest = _requiredHeight;
@@ -26,7 +26,7 @@ namespace ZalraLin.Core.Cells
             base.OnBindingContextChanged();
 
             var item = BindingContext as CampingItemViewModel;
-            if (item == null || Device.RuntimePlatform != "iOS")
+            if (item == null || Device.RuntimePlatform != Device.iOS)
                return;
 
             //set the height of the name label to be maximum 2 lines (on iOS)

@@ -1,6 +1,5 @@
 using ZalraLin.Localization;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ZalraLin.Core.Controls
 {
@@ -250,7 +249,7 @@ namespace ZalraLin.Core.Controls
 
         private static string Translate(string key)
         {
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private static T Resource<T>(string key)

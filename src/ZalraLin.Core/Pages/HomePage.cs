@@ -6,7 +6,6 @@ using ZalraLin.Core.ViewModels;
 using ZalraLin.Localization;
 using FFImageLoading.Forms;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ZalraLin.Core.Pages
 {
@@ -23,7 +22,7 @@ namespace ZalraLin.Core.Pages
                 .UseWindowSoftInputModeAdjust(Application.Current.On<Xamarin.Forms.PlatformConfiguration.Android>(),
                     Xamarin.Forms.PlatformConfiguration.AndroidSpecific.WindowSoftInputModeAdjust.Resize);
 
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
                 searchBar.HeightRequest = 40;
 
             bannerImage.Success += BannerImage_Success;
@@ -365,7 +364,7 @@ namespace ZalraLin.Core.Pages
 
         private static string Translate(string key)
         {
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private static T GetResource<T>(string key)
