@@ -33,7 +33,7 @@ namespace ZalraLin.Core
             // Set main navigation stack to use custom content page
             NavigationHelper.SetBasePageType(typeof(BaseContentPage<>));
 
-            // [AMP METHOD] sets static action that was delayed because it needs the navigationPage class
+            // sets static action that was delayed because it needs the navigationPage class
             AmpNavigationPage.NavigationPageInit = navigation =>
             {
                 if (navigation.Item2 is IAmpContentPage contentPage)

@@ -58,7 +58,7 @@ namespace ZalraLin.Core.Controls
                 return;
             }
 
-            var c = 0;
+            var index = 0;
 
             foreach (var item in control.ItemsSource)
             {
@@ -66,11 +66,11 @@ namespace ZalraLin.Core.Controls
                 child.BindingContext = item;
                 child.GestureRecognizers.Add(new TapGestureRecognizer { Command = new AsyncCommand(_ => control.Command?.Execute(item), _ => control.Command?.CanExecute(item) ?? false) });
                 control.Children.Add(child);
-                if (control.ShowSeparators && c + 1 < control.ItemsSource.Count())
+                if (control.ShowSeparators && index + 1 < control.ItemsSource.Count())
                 {
                     control.Children.Add(new CellSeparator());
                 }
-                ++c;
+                ++index;
             }
         }
     }

@@ -1,5 +1,4 @@
 using ZalraLin.Core.ViewModels;
-using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -15,21 +14,17 @@ namespace ZalraLin.Core.Pages
 
         public void AddProfileToolbarItem()
         {
-            IList<ToolbarItem> toolbarItems = base.ToolbarItems;
-
-            var toobarItem = new ToolbarItem
+            var toolbarItem = new ToolbarItem
             {
                 Command = (BindingContext as PartnerDetailsViewModel).NavigateToProfileOrLogin,
                 IconImageSource = "profile_filled"
             };
-            toolbarItems.Add(toobarItem);
+            ToolbarItems.Add(toolbarItem);
         }
 
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
-
-            var ViewModel = (BindingContext as PartnerDetailsViewModel);
 
             if (ViewModel.HasOnlyOnePartner) AddProfileToolbarItem();
         }
