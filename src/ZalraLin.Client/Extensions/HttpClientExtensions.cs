@@ -67,13 +67,13 @@ namespace ZalraLin.Client.Extensions
 		{
 			await cacheService.Set("sc_fb", accessToken);
 
-			var httpResponse = await client.PostJson("GoCampingAccount/FbLogin").ToServerResult<string>();
+			var result = await client.PostJson("GoCampingAccount/FbLogin").ToServerResult<string>();
 
-			if (httpResponse.IsSuccessful)
+			if (result.IsSuccessful)
 			{
-				if (httpResponse.StatusCode == System.Net.HttpStatusCode.OK)
+				if (result.StatusCode == System.Net.HttpStatusCode.OK)
 				{
-					await cacheService.Set("sc_auth", httpResponse.Payload); // Sauvegarder sc_auth pour future requête. 
+					await cacheService.Set("sc_auth", result.Payload); // Sauvegarder sc_auth pour future requête. 
 
 					// Save email for coupon filter
 					var profile = await client.GetCurrentProfile();
@@ -86,7 +86,7 @@ namespace ZalraLin.Client.Extensions
 
             await cacheService.Remove("sc_fb");
 
-			return httpResponse;
+			return result;
 		}
 
 		public static async Task<ServerResult<string>> LoginWithApple(this HttpClient client, string fullName, string email, string token, string uniqueId, ICacheService cacheService)
@@ -163,7 +163,7 @@ namespace ZalraLin.Client.Extensions
 
 		private static Task<ServerResult> EditProfileOrDisableAccount(this HttpClient client, string name, string password, string newPassword, string emailAddress, bool disableAccount)
 		{
-			var u = new EditProfileRequest
+			var request = new EditProfileRequest
 			{
 				FullName = name,
 				Password = password,
@@ -172,7 +172,7 @@ namespace ZalraLin.Client.Extensions
 				DisableAccount = disableAccount
 			};
 
-			return client.PostJson("GoCampingAccount/EditProfil", u).ToServerResult();
+			return client.PostJson("GoCampingAccount/EditProfil", request).ToServerResult();
 		}
 
 		public static Task<ServerResult<string>> GetCurrentCampaign(this HttpClient client)
@@ -199,13 +199,13 @@ namespace ZalraLin.Client.Extensions
 
 		public static async Task<ServerResult<DownloadedCoupon[]>> DownloadCoupons(this HttpClient client, IList<string> couponIds, string userEmail)
 		{
-			var u = new DownloadCouponRequest()
+			var request = new DownloadCouponRequest()
 			{
 				UserEmail = userEmail,
 				CouponIds = couponIds.ToArray()
 			};
 
-			return await client.PostJson("GoCampingCoupon/DownloadCoupons", u).ToServerResult<DownloadedCoupon[]>();
+			return await client.PostJson("GoCampingCoupon/DownloadCoupons", request).ToServerResult<DownloadedCoupon[]>();
 		}
 
 		public static async Task<ServerResult<CouponGuide>> GetCouponGuide(this HttpClient client)
