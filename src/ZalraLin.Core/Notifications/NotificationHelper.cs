@@ -9,7 +9,7 @@ namespace ZalraLin.Core.Notifications
         // Everyone gets the news of their language: "news_fr" or "news_en".
         private static string DefaultTopic => CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "fr" ? "news_fr" : "news_en";
 
-        public static Task SubcribeToTopic(string topic = null)
+        public static Task SubscribeToTopic(string topic = null)
         {
             AppContainer.Resolve<IPushNotificationService>().SubscribeToTopic(topic ?? DefaultTopic);
             return Task.CompletedTask;

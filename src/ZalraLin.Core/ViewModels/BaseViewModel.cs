@@ -82,7 +82,7 @@ namespace ZalraLin.Core.ViewModels
         public Amp.Forms.Commands.AsyncCommand<CampingItemViewModel> NavigateToCampingCommand => _navigateToCampingCommand ??
             (_navigateToCampingCommand = new Amp.Forms.Commands.AsyncCommand<CampingItemViewModel>(async (camping) =>
             {
-                var vm = await NavigationHelper.PushAsync<CampingCardViewModel, string>(camping.Camping.ApiId);                
+                await NavigationHelper.PushAsync<CampingCardViewModel, string>(camping.Camping.ApiId);                
             }));
 
         Amp.Forms.Commands.AsyncCommand _navigateToProfileOrLogin;

@@ -39,7 +39,7 @@ namespace ZalraLin.Core.ViewModels
             var isGuestMode = !(await CacheService.Exists("sc_auth"));
 
             GuestModeService.SetGuestMode(isGuestMode);
-            await NotificationHelper.SubcribeToTopic();
+            await NotificationHelper.SubscribeToTopic();
             await App.ChangeRootPageIfNeeded(isGuestMode);
         }
 	}

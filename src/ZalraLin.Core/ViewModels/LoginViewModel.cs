@@ -107,7 +107,7 @@ namespace ZalraLin.Core.ViewModels
                 if (result.IsSuccessful)
                 {
                     GuestModeService.SetGuestMode(false);
-                    await NotificationHelper.SubcribeToTopic();
+                    await NotificationHelper.SubscribeToTopic();
                     await App.ChangeRootPageIfNeeded(GuestModeService.IsGuestMode);
                 }
                 else if (result.IsUnauthorized)
@@ -140,7 +140,7 @@ namespace ZalraLin.Core.ViewModels
                 if (signInResult.IsSuccessful)
                 {
                     GuestModeService.SetGuestMode(false);
-                    await NotificationHelper.SubcribeToTopic();
+                    await NotificationHelper.SubscribeToTopic();
                     await App.ChangeRootPageIfNeeded(GuestModeService.IsGuestMode);
                 }
                 else
@@ -198,7 +198,7 @@ namespace ZalraLin.Core.ViewModels
             else if (result.IsSuccessful)   //logged on account
             {
                 GuestModeService.SetGuestMode(false);
-                await NotificationHelper.SubcribeToTopic();
+                await NotificationHelper.SubscribeToTopic();
                 await App.ChangeRootPageIfNeeded(GuestModeService.IsGuestMode);
             }
             else

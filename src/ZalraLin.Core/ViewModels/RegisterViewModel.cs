@@ -146,7 +146,7 @@ namespace ZalraLin.Core.ViewModels
             }
 
             GuestModeService.SetGuestMode(false);
-            await NotificationHelper.SubcribeToTopic(null);
+            await NotificationHelper.SubscribeToTopic(null);
 
             await NavigationHelper.PushAsync<CouponBookPurchasePreviewViewModel, bool>(true);
         }
