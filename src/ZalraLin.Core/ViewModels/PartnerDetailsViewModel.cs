@@ -112,8 +112,7 @@ namespace ZalraLin.Core.ViewModels
 			HasOnlyOnePartner = true;
 
 			Title = partner.CompanyName;
-			var logoUrl = partner.CompanyLogoUrl;
-			PartnerUrl = logoUrl?.GetUrlWithBaseAddress();
+			PartnerUrl = partner.CompanyLogoUrl?.GetUrlWithBaseAddress();
 			_partnerCoupons = partner.Coupons;
 			
 			Initialize().FireAndForget();
