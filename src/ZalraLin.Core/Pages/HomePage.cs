@@ -314,7 +314,7 @@ namespace ZalraLin.Core.Pages
             campingsListView.SetBinding(InfiniteListView.LoadMoreCommandProperty, "LoadMoreCommand");
             campingsListView.SetBinding(InfiniteListView.PageSizeProperty, "PageSize");
             campingsListView.SetBinding(ListView.IsRefreshingProperty, "IsRefreshing");
-            campingsListView.SetBinding(ListView.RefreshCommandProperty, "PullRequestCommand");
+            campingsListView.SetBinding(ListView.RefreshCommandProperty, "PullToRefreshCommand");
             campingsListView.SetBinding(ListViewBehavior.CommandProperty, "NavigateToCampingCommand");
             campingsListView.SetBinding(ListView.ItemsSourceProperty, "Campings");
 

@@ -111,11 +111,11 @@ namespace ZalraLin.Core.ViewModels
             HasLostConnection = e.NetworkAccess != NetworkAccess.Internet;
         }
 
-        public override Task OnAppearing(bool _firstTime)
+        public override Task OnAppearing(bool firstTime)
         {
             HasLostConnection = Connectivity.NetworkAccess != NetworkAccess.Internet;
             Connectivity.ConnectivityChanged += CurrentConnectivityChanged;
-            return base.OnAppearing(_firstTime);
+            return base.OnAppearing(firstTime);
         }
 
         public override Task OnDisappearing()

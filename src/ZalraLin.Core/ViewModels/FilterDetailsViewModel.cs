@@ -9,7 +9,7 @@ using ZalraLin.Core.Extensions;
 
 namespace ZalraLin.Core.ViewModels
 {
-    public class FilterDetailsViewModel : BaseViewModel<(object categoryOrRatingsWithNoAdditionnalCategoryModel, ObservableCollection<KeyValuePair<string, CriteriaItemViewModel>> selectedFilters), List<CriteriaItemViewModel>>
+    public class FilterDetailsViewModel : BaseViewModel<(object categoryOrRatingsWithNoAdditionalCategoryModel, ObservableCollection<KeyValuePair<string, CriteriaItemViewModel>> selectedFilters), List<CriteriaItemViewModel>>
     {
         List<CriteriaItemViewModel> _criterias = new List<CriteriaItemViewModel>();
         BaseCategory _baseCategory;
@@ -22,9 +22,9 @@ namespace ZalraLin.Core.ViewModels
 
         public FilterDetailsViewModel() { }
 
-        public override void OnPrepare((object categoryOrRatingsWithNoAdditionnalCategoryModel, ObservableCollection<KeyValuePair<string, CriteriaItemViewModel>> selectedFilters) parameter)
+        public override void OnPrepare((object categoryOrRatingsWithNoAdditionalCategoryModel, ObservableCollection<KeyValuePair<string, CriteriaItemViewModel>> selectedFilters) parameter)
         {
-            var parameterCategory = parameter.categoryOrRatingsWithNoAdditionnalCategoryModel as Category;
+            var parameterCategory = parameter.categoryOrRatingsWithNoAdditionalCategoryModel as Category;
             if (parameterCategory != null)
             {
                 _baseCategory = parameterCategory;
@@ -32,7 +32,7 @@ namespace ZalraLin.Core.ViewModels
             }
             else
             {
-                var ratings = parameter.categoryOrRatingsWithNoAdditionnalCategoryModel as Ratings;
+                var ratings = parameter.categoryOrRatingsWithNoAdditionalCategoryModel as Ratings;
                 if (ratings != null)
                 {
                     _baseCategory = ratings;

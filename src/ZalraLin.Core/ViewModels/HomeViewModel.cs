@@ -59,7 +59,7 @@ namespace ZalraLin.Core.ViewModels
         private AsyncCommand _clearSearchRequest;
         private AsyncCommand _toggleGoZalraLinFilter;
         private AsyncCommand<AutoCompleteSearch> _searchWithFieldInfoCommand;
-        private AsyncCommand _pullRequestCommand;
+        private AsyncCommand _pullToRefreshCommand;
         private AsyncCommand _loadMoreCommand;
         private AsyncCommand _searchNearByCommand;
         private AsyncCommand _searchNearWithFiltersCommand;
@@ -83,9 +83,9 @@ namespace ZalraLin.Core.ViewModels
             _hideProgress = parameter;
         }
 
-        public override async Task OnAppearing(bool _firstTime)
+        public override async Task OnAppearing(bool firstTime)
         {
-            await base.OnAppearing(_firstTime);
+            await base.OnAppearing(firstTime);
             _searchSubscription.Disposable = _querySubject.Throttle(TimeSpan.FromMilliseconds(500))
                  .ObserveOn(SynchronizationContext.Current)
                  .SelectMany(async query =>
@@ -97,7 +97,7 @@ namespace ZalraLin.Core.ViewModels
                  .Subscribe();
             try
             {
-                if (_firstTime)
+                if (firstTime)
                 {
                     var isShowingTutorial = await ShowTutorial();
                     await SetFilters();
@@ -391,7 +391,7 @@ namespace ZalraLin.Core.ViewModels
             await RefreshCampings(true).WithProgress();
         }));
 
-        public AsyncCommand PullRequestCommand => _pullRequestCommand ?? (_pullRequestCommand = new AsyncCommand(async () =>
+        public AsyncCommand PullToRefreshCommand => _pullToRefreshCommand ?? (_pullToRefreshCommand = new AsyncCommand(async () =>
         {
             await RefreshCampings(true);
             IsRefreshing = false;
@@ -553,22 +553,22 @@ namespace ZalraLin.Core.ViewModels
                 HasSearchResults = false;
                 return;
             }
-            var serverReults = await Client.GetAutoCompleteSearch(query);
+            var serverResult = await Client.GetAutoCompleteSearch(query);
             if (query != _searchQuery)
             {
                 return;
             }
 
-            if (await serverReults.CheckIsNotConnectedAndDisplayError(false))
+            if (await serverResult.CheckIsNotConnectedAndDisplayError(false))
             {
                 return;
             }
-            if (!serverReults.IsSuccessful)
+            if (!serverResult.IsSuccessful)
             {
                 return;
             }
 
-            var results = serverReults.Payload.Safe().GroupBy(result => result.Category).Select(group => new Grouping<string, AutoCompleteSearch>(group)).ToArray();
+            var results = serverResult.Payload.Safe().GroupBy(result => result.Category).Select(group => new Grouping<string, AutoCompleteSearch>(group)).ToArray();
 
             AutoCompleteSearchResults.Clear();
             foreach (var item in results)

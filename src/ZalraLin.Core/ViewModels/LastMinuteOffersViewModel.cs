@@ -61,10 +61,10 @@ namespace ZalraLin.Core.ViewModels
             }
         }
 
-        public override async Task OnAppearing(bool _firstTime)
+        public override async Task OnAppearing(bool firstTime)
         {
-            await base.OnAppearing(_firstTime);
-            if (_firstTime)
+            await base.OnAppearing(firstTime);
+            if (firstTime)
             {
                 await GetLastMinuteOffers().WithProgress();
             }

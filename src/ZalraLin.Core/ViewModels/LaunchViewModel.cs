@@ -10,10 +10,10 @@ namespace ZalraLin.Core.ViewModels
 
     public class LaunchViewModel : BaseViewModel
 	{
-        public override async Task OnAppearing(bool _firstTime)
+        public override async Task OnAppearing(bool firstTime)
         {
             //allows to assure that it won't happen many times
-            if (_firstTime)
+            if (firstTime)
             {
                 var appleSignInService = AppContainer.Resolve<IAppleSignInService>();
                 if (await appleSignInService.ShouldCheckLogin())

@@ -21,10 +21,10 @@ namespace ZalraLin.Core.ViewModels
 
         public override async void OnPrepare(IList<CampingItemViewModel> parameter)
         {
-            await ShowNeabyCampings(parameter).WithProgress();
+            await ShowNearbyCampings(parameter).WithProgress();
         }
 
-        private async Task ShowNeabyCampings(IList<CampingItemViewModel> campings)
+        private async Task ShowNearbyCampings(IList<CampingItemViewModel> campings)
         {
             Position = await GetCurrentLocation();
 

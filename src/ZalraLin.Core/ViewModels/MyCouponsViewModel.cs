@@ -99,10 +99,10 @@ namespace ZalraLin.Core.ViewModels
 		}
 
 		#region Actions
-		public override async Task OnAppearing(bool _firstTime)
+		public override async Task OnAppearing(bool firstTime)
 		{
-			await base.OnAppearing(_firstTime);
-			if (_firstTime)
+			await base.OnAppearing(firstTime);
+			if (firstTime)
 			{
 				if (GuestModeService.IsGuestMode)
 				{

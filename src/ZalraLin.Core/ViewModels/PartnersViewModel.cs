@@ -58,19 +58,19 @@ namespace ZalraLin.Core.ViewModels
 
         private async Task RefreshPartners()
         {
-            var list = await Client.GetPartnerCoupons(GuestModeService.IsGuestMode == false).WithProgress();
-            if (await list.CheckIsNotConnectedAndDisplayError())
+            var partnersResult = await Client.GetPartnerCoupons(GuestModeService.IsGuestMode == false).WithProgress();
+            if (await partnersResult.CheckIsNotConnectedAndDisplayError())
             {
                 return;
             }
 
-            if (!list.IsSuccessful)
+            if (!partnersResult.IsSuccessful)
             {
                 UserDialogs.Instance.AlertAsync(Master.generic_error_message, Master.generic_error_title).FireAndForget();
                 return;
             }
 
-            SetPartners(list.Payload);
+            SetPartners(partnersResult.Payload);
         }
 
         public bool IsRefreshing

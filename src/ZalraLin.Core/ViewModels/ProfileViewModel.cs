@@ -94,19 +94,19 @@ namespace ZalraLin.Core.ViewModels
             Email = profile.Payload.EmailAddress;
             Name = profile.Payload.FullName;
 
-            var hasCouponBook = await Client.HasCouponBook();
-            if (await hasCouponBook.CheckIsNotConnectedAndDisplayError())
+            var hasCouponBookResult = await Client.HasCouponBook();
+            if (await hasCouponBookResult.CheckIsNotConnectedAndDisplayError())
             {
                 return;
             }
 
-            if (!hasCouponBook.IsSuccessful)
+            if (!hasCouponBookResult.IsSuccessful)
             {
                 UserDialogs.Instance.AlertAsync(Master.generic_error_message, Master.generic_error_title).FireAndForget();
                 return;
             }
 
-            HasCouponBook = hasCouponBook.StatusCode == HttpStatusCode.OK;
+            HasCouponBook = hasCouponBookResult.StatusCode == HttpStatusCode.OK;
             if (!HasCouponBook)
             {
                 return;

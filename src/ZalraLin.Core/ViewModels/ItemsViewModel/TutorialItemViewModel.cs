@@ -16,7 +16,7 @@ namespace ZalraLin.Core.ViewModels.ItemsViewModel
         private string _title;
         private string _image;
         private bool _isFromProfile;
-        private AsyncCommand _onTextChangedCommand;
+        private AsyncCommand _navigateToCreateAccountCommand;
         private AsyncCommand _navigateToLoginCommand;
 
         #endregion
@@ -57,7 +57,7 @@ namespace ZalraLin.Core.ViewModels.ItemsViewModel
 
         #region Commands
 
-        public AsyncCommand NavigateToCreateAccountCommand => _onTextChangedCommand ?? (_onTextChangedCommand = new AsyncCommand(async () =>
+        public AsyncCommand NavigateToCreateAccountCommand => _navigateToCreateAccountCommand ?? (_navigateToCreateAccountCommand = new AsyncCommand(async () =>
         {
             await NavigationHelper.PopModalAsync();
             await NavigationHelper.PushModalAsync<RegisterViewModel>();
