@@ -8,7 +8,7 @@ namespace ZalraLin.Droid
 	[Application(Debuggable = false)]
 	public class MainApplication : Application
 	{
-		public MainApplication(IntPtr handle, JniHandleOwnership transer) : base(handle, transer)
+		public MainApplication(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
 		{
 		}
 

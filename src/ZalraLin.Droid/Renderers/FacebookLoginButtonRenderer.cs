@@ -33,17 +33,17 @@ namespace ZalraLin.Droid.Renderers
 
             FacebookCallback<LoginResult> facebookCallback = new FacebookCallback<LoginResult>()
             {
-                HandleSuccess = (shareResult) =>
+                HandleSuccess = (loginResult) =>
                 {
-                    var token = shareResult.AccessToken.Token;
+                    var token = loginResult.AccessToken.Token;
                     App.PostSuccessFacebookAction?.Invoke(token, false);
                 },
                 HandleCancel = () =>
                 {
                 },
-                HandleError = (shareError) =>
+                HandleError = (loginError) =>
                 {
-                    App.PostSuccessFacebookAction?.Invoke(shareError.Message, true);
+                    App.PostSuccessFacebookAction?.Invoke(loginError.Message, true);
                 }
             };
 
