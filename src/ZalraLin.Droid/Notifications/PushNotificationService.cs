@@ -52,8 +52,7 @@ namespace ZalraLin.Droid.Notifications
     {
         public override void OnTokenRefresh()
         {
-            ILogger logger = LoggerFactory.GetLogger<ZalraLinInstanceIdService>();
-            logger.Debug("New notification token received");
+            LoggerFactory.GetLogger<ZalraLinInstanceIdService>().Debug("New notification token received");
         }
     }
 }

@@ -25,7 +25,7 @@ namespace ZalraLin.Droid.Renderers
             base.OnElementChanged(e);
 
             var layout = (StackLayoutWithBorder)Element;
-            _cornerRadius = (float)global::Android.Util.TypedValue.ApplyDimension(global::Android.Util.ComplexUnitType.Dip, layout.CornerRadius, Context.Resources.DisplayMetrics);
+            _cornerRadius = global::Android.Util.TypedValue.ApplyDimension(global::Android.Util.ComplexUnitType.Dip, layout.CornerRadius, Context.Resources.DisplayMetrics);
             _borderColor = layout.OutlineColor.ToAndroid();
             _borderWidth = layout.BorderWidth * 2;
 
