@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using System;
 using System.IO;
-using System.Reflection;
 
 namespace ZalraLin.Settings
 {
@@ -20,7 +19,7 @@ namespace ZalraLin.Settings
         private void LoadConfig()
         {
             var resource = $"{typeof(ConfigJson).Assembly.GetName().Name}.Config.json";
-            var stream = GetType().GetTypeInfo().Assembly.GetManifestResourceStream(resource);
+            var stream = GetType().Assembly.GetManifestResourceStream(resource);
             if (stream == null)
                 throw new NullReferenceException();
 
